@@ -1,0 +1,8 @@
+public class Service : IService
+{
+
+    public ServiceStatus GetServiceStatus()
+    {
+        return new ServiceStatus() { Status = true };
+    }
+}
