@@ -51,14 +51,14 @@ public static class WebConfigINI
             if (pathValue.Trim().Equals(""))
             {
                 string _appPhysicalApplicationPath = HostingEnvironment.ApplicationPhysicalPath;
-                string[] spritAppPhysicalPath = _appPhysicalApplicationPath.Split('\\');
+                string[] spritAppPhysicalPath = _appPhysicalApplicationPath.Split(System.IO.Path.DirectorySeparatorChar);
                 spritAppPhysicalPath = spritAppPhysicalPath.Where(item => item != string.Empty).ToArray();
                 spritAppPhysicalPath = spritAppPhysicalPath.Take(spritAppPhysicalPath.Count() - 1).ToArray();
                 foreach (string item in spritAppPhysicalPath)
                 {
-                    if (pathValue.Trim().Length > 0)
+                    if (pathValue.Trim().Length > 0 || System.IO.Path.DirectorySeparatorChar == '/')
                     {
-                        pathValue += "\\";
+                        pathValue += System.IO.Path.DirectorySeparatorChar;
                     }
                     pathValue += item;
                 }
@@ -79,7 +79,7 @@ public static class WebConfigINI
         try
         {
             //Check WebConfig.ini file exists
-            if (!System.IO.File.Exists(path + "\\WebConfig.ini"))
+            if (!System.IO.File.Exists(path + System.IO.Path.DirectorySeparatorChar + "WebConfig.ini"))
             {
                 Title = "Database Connection Checking";
                 Content = "Config File Missing.";
@@ -123,7 +123,7 @@ public static class WebConfigINI
             Section = "WRConnection";
         }
 
-        IniParser MyIni = new IniParser(path + "\\WebConfig.ini");
+        IniParser MyIni = new IniParser(path + System.IO.Path.DirectorySeparatorChar + "WebConfig.ini");
         string Server = MyIni.GetSetting(Section, "Server");
         Server = (Server == null ? "" : Server);
         if (Server.Trim().Equals(""))
@@ -212,7 +212,7 @@ public static class WebConfigINI
         string Section = "WOConfig";
         string Setting = "";
 
-        IniParser MyIni = new IniParser(path + "\\WebConfig.ini");
+        IniParser MyIni = new IniParser(path + System.IO.Path.DirectorySeparatorChar + "WebConfig.ini");
         if (sectionName == SectionName.WebReportConfig)
         {
             Section = "WRConfig";

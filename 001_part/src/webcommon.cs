@@ -215,7 +215,7 @@ public static class webcommon
             var webClient = new WebClient();
             webClient.Headers["Content-type"] = "application/json";
             webClient.Encoding = Encoding.UTF8;
-            var res = webClient.UploadString("http://license.example/license/crmservice.svc/GetCRMLogin", "POST", request);
+            var res = webClient.UploadString(WebConfigINI.value(WebConfigINI.SectionName.GeneralConfig, WebConfigINI.SettingName.CrmUrl) + "/GetCRMLogin", "POST", request);
             webClient.Dispose();
             result = CRMDataContract.json_To_objCRMLogin(res);
         }

@@ -29,7 +29,7 @@ public partial class MenuSettings : System.Web.UI.Page
             {
                 if (!IsPostBack)
                 {
-                    if (WebConfigINI.value(WebConfigINI.SectionName.Billing, WebConfigINI.SettingName.PaymentActive).Equals("1"))
+                    if (WebConfigINI.value(WebConfigINI.SectionName.WebReportConfig, WebConfigINI.SettingName.Maintenance).Equals("1"))
                     {
                         Response.Redirect("Maintenance.aspx");
                     }
@@ -307,7 +307,7 @@ public partial class MenuSettings : System.Web.UI.Page
                     _listcommand.Add(_insercmd);
                 }
                 
-                QueryExecuteObject.BeginCommit(_listcommand, WebConfigINI.DatabaseConnetion(WebConfigINI.SectionName.UIProviders));
+                QueryExecuteObject.BeginCommit(_listcommand, WebConfigINI.DatabaseConnetion(WebConfigINI.SectionName.WebReportConnection));
             }
 
 

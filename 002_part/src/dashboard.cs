@@ -56,19 +56,19 @@ public partial class dashboard : System.Web.UI.Page
                 }
                 if (heading.Trim().Equals("") && closebuttonname.Trim().Equals(""))
                 {
-                    heading = WebConfigINI.value(WebConfigINI.SectionName.splashheading, WebConfigINI.SettingName.splashheadingtext);
-                    closebuttonname = WebConfigINI.value(WebConfigINI.SectionName.splashheading, WebConfigINI.SettingName.splashheadingbtnname);
+                    heading = WebConfigINI.value(WebConfigINI.SectionName.WebReportConfig, WebConfigINI.SettingName.splashheading);
+                    closebuttonname = WebConfigINI.value(WebConfigINI.SectionName.WebReportConfig, WebConfigINI.SettingName.splashbuttonname);
                 }
                 lblHeading.Text = heading;
                 btnClose.Text = closebuttonname;
-                if (WebConfigINI.value(WebConfigINI.SectionName.splashheading, WebConfigINI.SettingName.is_maintenance_on).Equals("1"))
+                if (WebConfigINI.value(WebConfigINI.SectionName.WebReportConfig, WebConfigINI.SettingName.Maintenance).Equals("1"))
                 {
                     Response.Redirect("Maintenance.aspx");
                 }
 
                 string pageuniquecode = UniquePageIdControl.PageUniqueId;
                 loadDashboardMenuButtonsControls();
-                if (WebConfigINI.value(WebConfigINI.SectionName.splashheading, WebConfigINI.SettingName.modalpopupisvisible).Equals("1"))
+                if (WebConfigINI.value(WebConfigINI.SectionName.WebReportConfig, WebConfigINI.SettingName.SplashPage).Equals("1"))
                 {
                     mp1.Show();
                 }
@@ -155,7 +155,7 @@ public partial class dashboard : System.Web.UI.Page
             if (!(Convert.ToBoolean(drGridSelectedRow["IsGroupTotalRow"].ToString()) || Convert.ToBoolean(drGridSelectedRow["IsTotalRow"].ToString())))
             {
                 string fromdate = "", todate = "";
-                webcommon.getDateType("TM", ref fromdate, ref todate);
+                webcommon.getDateType("TM", out fromdate, out todate);
                 for(int i=0;i< UniquePageIdControl.ScreenVariable.Count;i++)
                 {
                     Tuple<string, object> tpl = UniquePageIdControl.ScreenVariable[i];

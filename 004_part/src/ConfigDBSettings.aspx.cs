@@ -48,7 +48,7 @@ public partial class ConfigDBSettings : System.Web.UI.Page,IRequiresSessionState
             IniParser parser = null;
             try
             {
-                parser = new IniParser(WebConfigINI.path + "\\WebConfig.ini");
+                parser = new IniParser(WebConfigINI.path + System.IO.Path.DirectorySeparatorChar + "WebConfig.ini");
             }
             catch { }
 
@@ -91,7 +91,7 @@ public partial class ConfigDBSettings : System.Web.UI.Page,IRequiresSessionState
             SqlConnection cn = SQLConnection.open(connectionString);
             SQLConnection.close(cn);
 
-            IniParser parser = new IniParser(WebConfigINI.path + "\\WebConfig.ini");
+            IniParser parser = new IniParser(WebConfigINI.path + System.IO.Path.DirectorySeparatorChar + "WebConfig.ini");
             parser.AddSetting("WRConnection", "Server", txtServerIP.Text);
             parser.AddSetting("WRConnection", "Instance", txtInstanceName.Text);
             parser.AddSetting("WRConnection", "Port", txtPort.Text);
@@ -100,11 +100,11 @@ public partial class ConfigDBSettings : System.Web.UI.Page,IRequiresSessionState
             parser.AddSetting("WRConnection", "Password", CryptoGraphy.EncryptText(txtSQLPassword.Text));
             parser.SaveSettings();
 
-            connectionString = WebConfigINI.DatabaseConnetion(WebConfigINI.SectionName.WRConnection);
+            connectionString = WebConfigINI.DatabaseConnetion(WebConfigINI.SectionName.WebReportConnection);
             cn = SQLConnection.open(connectionString);
             SQLConnection.close(cn);
 
-            Response.Redirect("login.aspx");
+            Response.Redirect("Login.aspx");
             Response.Close();
         }
         catch (Exception ex)

@@ -20,7 +20,7 @@ public partial class Login : System.Web.UI.Page, IRequiresSessionState
 
             string maintenanceTitle = "", maintenanceContent = "";
             bool tableError = false;
-            bool initConnection = WebConfigINI.checkWebConfigINI(WebConfigINI.SectionName.WRConnection, ref maintenanceTitle, ref maintenanceContent, ref tableError);
+            bool initConnection = WebConfigINI.checkWebConfigINI(WebConfigINI.SectionName.WebReportConnection, out maintenanceTitle, out maintenanceContent, out tableError);
             if (!initConnection)
             {
                 if (tableError) throw new Exception(maintenanceContent);
@@ -30,7 +30,7 @@ public partial class Login : System.Web.UI.Page, IRequiresSessionState
                     Response.Redirect("Maintenance.aspx?MaintenanceTitle=" + maintenanceTitle + "&MaintenanceContent=" + maintenanceContent);
             }
 
-            if (WebConfigINI.value(WebConfigINI.SectionName.WRApplicationMode, WebConfigINI.SettingName.maintenance_mode).Equals("1"))
+            if (WebConfigINI.value(WebConfigINI.SectionName.WebReportConfig, WebConfigINI.SettingName.Maintenance).Equals("1"))
                 Response.Redirect("Maintenance.aspx");
             
             string version = About.Version;
@@ -94,7 +94,7 @@ public partial class Login : System.Web.UI.Page, IRequiresSessionState
                     List<string> removeOldCopyCompany = new List<string>();
                     removeOldCopyCompany.Add("delete from web_report_user_menu where wrum_super_admin=1 and wrum_user_id=" + customerId);
                     removeOldCopyCompany.Add("insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id, wrum_super_admin, wrum_createddate) select " + customerId + ", wrm_id, 0, 1, getdate() from web_report_menus where wrm_is_super_admin_only=1");
-                    QueryExecuteObject.BeginCommit(removeOldCopyCompany, WebConfigINI.DatabaseConnetion(WebConfigINI.SectionName.WRConnection));
+                    QueryExecuteObject.BeginCommit(removeOldCopyCompany, WebConfigINI.DatabaseConnetion(WebConfigINI.SectionName.WebReportConnection));
 
                     Session["superadmin"] = "1";
                     Session["userid"] = customerId;

@@ -27,8 +27,8 @@ public partial class Maintenance : System.Web.UI.Page,IRequiresSessionState
 
             if (MaintenanceTitle.Trim().Equals("") && MaintenanceContent.Trim().Equals(""))
             {
-                MaintenanceTitle = WebConfigINI.value(WebConfigINI.SectionName.WRApplicationMode, WebConfigINI.SettingName.maintenance_tiltle);
-                MaintenanceContent = WebConfigINI.value(WebConfigINI.SectionName.WRApplicationMode, WebConfigINI.SettingName.maintenance_content);
+                MaintenanceTitle = WebConfigINI.value(WebConfigINI.SectionName.WebReportConfig, WebConfigINI.SettingName.MaintenanceTitle);
+                MaintenanceContent = WebConfigINI.value(WebConfigINI.SectionName.WebReportConfig, WebConfigINI.SettingName.MaintenanceContent);
                 lblCmpyName.Text = "";
                 lblStreet.Text = "";
                 lblPincode.Text = "";

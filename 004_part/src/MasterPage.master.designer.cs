@@ -1,0 +1,4 @@
+public partial class MasterPage
+{
+    protected global::System.Web.UI.HtmlControls.HtmlGenericControl webmenu;
+}
