@@ -1197,7 +1197,7 @@ public static class webcommon
                         if (!wrd_total_caption.Trim().Equals(""))
                             calcValue = GroupTotalUpdateInGroupRow ? "" : wrd_total_caption;
                         else if (dtReportResutl.Columns[wrd_field_name].DataType == typeof(string))
-                            calcValue = dtReportResutl.Compute("count(" + wrd_field_name + ")", wrd_report_total ? "IsGroupRow=0" : "");
+                            calcValue = dtReportResutl.Compute("count(" + wrd_field_name + ")", wrd_report_total ? "IsGroupRow=0 and IsGroupTotalRow=0" : "");
                         else if (dtReportResutl.Columns[wrd_field_name].DataType == typeof(DateTime) || dtReportResutl.Columns[wrd_field_name].DataType == typeof(bool)
                                     ||  dtReportResutl.Columns[wrd_field_name].DataType == typeof(byte))
                         {
@@ -1212,14 +1212,14 @@ public static class webcommon
                                     dc.ReadOnly = false;
                                     if (wrd_total_sql_script.Contains("@" + dc.ColumnName))
                                     {
-                                        calcValue = dtReportResutl.Compute("sum(" + dc.ColumnName + ")", wrd_report_total ? "IsGroupRow=0" : "");
+                                        calcValue = dtReportResutl.Compute("sum(" + dc.ColumnName + ")", wrd_report_total ? "IsGroupRow=0 and IsGroupTotalRow=0" : "");
                                         wrd_total_sql_script = wrd_total_sql_script.Replace("@" + dc.ColumnName, calcValue.ToString());
                                     }
                                 }
                                 calcValue = QueryExecuteObject.ExecuteScalar(wrd_total_sql_script);
                             }
                             else
-                                calcValue = dtReportResutl.Compute("sum([" + wrd_field_name + "])", wrd_report_total ? "IsGroupRow=0" : "");
+                                calcValue = dtReportResutl.Compute("sum([" + wrd_field_name + "])", wrd_report_total ? "IsGroupRow=0 and IsGroupTotalRow=0" : "");
                         }
 
                         nrow[wrd_field_name] = calcValue;

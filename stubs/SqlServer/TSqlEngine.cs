@@ -169,6 +169,8 @@ public class TSqlEngine : IDisposable
             return;
         }
         Match table = Regex.Match(statement, @"^create\s+(table|view)\s+(?:dbo\.)?\[?(\w+)", I);
+        if (table.Success && table.Groups[1].Value.ToLower() == "table")
+            statement = Code(statement, c => Regex.Replace(c, @"\b(n?(var)?char\s*\(\s*(\d+|max)\s*\))", "$1 collate nocase", I)); // SQL Server's default collation is case-insensitive
         if (table.Success)
             Run("insert into sys_objects (name, type) values ('" + table.Groups[2].Value + "', '" + (table.Groups[1].Value.ToLower() == "table" ? "U " : "V ") + "')");
         onResult(Query(Translate(statement)));
