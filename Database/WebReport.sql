@@ -215,3 +215,8 @@ begin
     select dsm_id as DSM_ID, dsm_name as DSM_Name from designation_master order by dsm_name;
 end
 GO
+-- captions of the login page (Login.aspx: heading, password, designation list)
+insert into web_screen_caption (wsc_id, wsc_caption) values (1, 'Web Report');
+insert into web_screen_caption (wsc_id, wsc_caption) values (2, 'Password');
+insert into web_screen_caption (wsc_id, wsc_caption) values (3, 'Login by');
+GO

@@ -5,8 +5,6 @@ insert into web_report_user values (101, 'anand', 'pass1', 'Anand Kumar', 1, '1'
 insert into web_report_user values (102, 'bala', 'PRwl9hkLdACc5V5AJig5zw==', 'Bala Murugan', 1, '1', 2);
 insert into web_report_user values (103, 'chitra', 'pass3', 'Chitra Devi', 0, '1', 2);
 insert into company_master values (1, 'Acme Traders', 'BR', '1 Main Road', 'Anna Nagar', 'Chennai', '600040', '98400 00000', '044 2600000');
-insert into web_screen_caption values (1, 'User');
-insert into web_screen_caption values (2, 'Password');
 GO
 create table sales (sale_id int primary key, region varchar(20), customer varchar(50), qty int, rate decimal(18,2), sale_date datetime);
 GO
@@ -78,4 +76,16 @@ insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_orde
 insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype) values (41, 3, 'Region', 1, 'region', 'string');
 insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype) values (42, 3, 'Customer', 2, 'customer', 'string');
 insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype) values (43, 3, 'Qty', 3, 'qty', 'int');
+GO
+-- menus: Reports (Sales by region, a divider, My sales) for user 101; Settings (Menu Settings) for super admins
+insert into web_report_menus (wrm_id, wrm_name, wrm_parent_id, wrm_order) values (1, 'Reports', 0, 1);
+insert into web_report_menus (wrm_id, wrm_name, wrm_parent_id, wrm_screen_id, wrm_order, wrm_isdashboard, wrm_isdashboard_caption, wrm_dashboard_order) values (2, 'Sales by region', 1, 1, 1, 1, 'Sales', 1);
+insert into web_report_menus (wrm_id, wrm_name, wrm_isdivider, wrm_parent_id, wrm_order) values (3, '-', 1, 1, 2);
+insert into web_report_menus (wrm_id, wrm_name, wrm_parent_id, wrm_screen_id, wrm_order, wrm_isdashboard, wrm_isdashboard_caption, wrm_dashboard_order) values (4, 'My sales', 1, 3, 3, 1, 'Mine', 2);
+insert into web_report_menus (wrm_id, wrm_name, wrm_parent_id, wrm_order, wrm_is_super_admin_only) values (5, 'Settings', 0, 2, 1);
+insert into web_report_menus (wrm_id, wrm_name, wrm_parent_id, wrm_redirect_file_name, wrm_order, wrm_is_super_admin_only) values (6, 'Menu Settings', 5, 'MenuSettings.aspx', 1, 1);
+insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id) values (101, 1, 1);
+insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id) values (101, 2, 1);
+insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id) values (101, 3, 1);
+insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id) values (101, 4, 1);
 GO
