@@ -6,6 +6,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <h2>Database Settings</h2>
         <div id="step2" runat="server">
             <asp:Label ID="lblmessage" runat="server" Text="Sign in with your CRM ID to change the database settings." />
