@@ -647,7 +647,7 @@ public partial class dashboard : System.Web.UI.Page
                 DataRow[] drs = UniquePageIdControl.ReportGridColumnGroupHeaderDataTable.Select("", "");
                 if (drs.Length > 0)
                 {
-                    GridViewRow row = new GridViewRow(0, 0, DataControlRowType.Header, DataControlRowState.Insert);
+                    GridViewRow row = new GridViewRow(0, 0, DataControlRowType.DataRow, DataControlRowState.Insert);
                     foreach (DataRow dr in drs)
                     {
                         int headerid = Convert.ToInt32(dr["wcgh_id"].ToString());

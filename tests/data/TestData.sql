@@ -89,3 +89,13 @@ insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designat
 insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id) values (101, 3, 1);
 insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id) values (101, 4, 1);
 GO
+-- report 1 grid styles and number formats
+insert into web_report_grid_properties (wrgp_wrh_id, wrgp_type, wrgp_ref_id, wrgp_fore_color, wrgp_back_color, wrgp_font_bold) values (1, 'CH', 0, 'White', '#003366', 1);
+insert into web_report_grid_properties (wrgp_wrh_id, wrgp_type, wrgp_ref_id, wrgp_back_color, wrgp_font_italic) values (1, 'CGH', 1, '#CCCCFF', 1);
+insert into web_report_grid_properties (wrgp_wrh_id, wrgp_type, wrgp_ref_id, wrgp_fore_color, wrgp_font_italic) values (1, 'GRP', 0, 'Navy', 1);
+insert into web_report_grid_properties (wrgp_wrh_id, wrgp_type, wrgp_ref_id, wrgp_back_color) values (1, 'GRPT', 0, '#EEEEEE');
+insert into web_report_grid_properties (wrgp_wrh_id, wrgp_type, wrgp_ref_id, wrgp_back_color, wrgp_font_bold) values (1, 'RPT', 0, '#FFFFCC', 1);
+insert into web_report_grid_properties (wrgp_wrh_id, wrgp_type, wrgp_ref_id, wrgp_fore_color, wrgp_tooltip) values (1, 'RW', 13, 'Blue', 'units');
+update web_report_detail set wrd_use_roundoff = 1, wrd_roundoff_decimal = 1 where wrd_id = 14;
+update web_report_detail set wrd_currency_symbol = 1, wrd_hide_decimal_value = 1 where wrd_id = 15;
+GO
