@@ -23,7 +23,8 @@ dotnet stubs/SqlServer/bin/out/SqlServer.dll "$SQLSERVER_PORT" sa 'Pass#1' WebRe
 dotnet stubs/CrmService/bin/out/CrmService.dll "$CRM_PORT" $CRM_ACCOUNTS > "$run/crm.log" 2>&1 &
 # MainpageSettings' fixed splash folder is a relative name here: the server works in the site folder's parent
 (cd "$SITE/.." && exec fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:"$FASTCGI_PORT" > "$run/fastcgi.log" 2>&1) &
-mkdir -p "$run/tmp"
+chmod 755 "$run"
+mkdir -m 777 "$run/tmp"
 cat > "$run/nginx.conf" <<CONF
 worker_processes 1;
 pid $run/nginx.pid;

@@ -12,15 +12,15 @@
                 <div id="tblHeaderUser" runat="server">
                     <asp:CheckBox ID="chkSelectAllUser" runat="server" Text="All users" AutoPostBack="true" OnCheckedChanged="chkSelectAllUser_CheckedChanged" />
                 </div>
-                <asp:GridView ID="gvUserInfo" runat="server" AutoGenerateColumns="false" ShowHeader="false">
+                <asp:GridView ID="gvUserInfo" runat="server" AutoGenerateColumns="false">
                     <Columns>
-                        <asp:TemplateField>
+                        <asp:TemplateField HeaderText="User">
                             <ItemTemplate>
                                 <asp:Label ID="lblRepID" runat="server" Text='<%# Eval("code") %>' />
                                 <asp:CheckBox ID="chkRowUser" runat="server" />
                             </ItemTemplate>
                         </asp:TemplateField>
-                        <asp:TemplateField>
+                        <asp:TemplateField HeaderText="Name">
                             <ItemTemplate>
                                 <asp:LinkButton ID="lnkMenu" runat="server" Text='<%# Eval("name") %>' CommandArgument='<%# Eval("code") %>' OnClick="lnkMenu_Click" />
                             </ItemTemplate>
