@@ -13,7 +13,7 @@ WEB_PORT=${WEB_PORT:-8080}
 CRM_ACCOUNTS=${CRM_ACCOUNTS:-9001:crm#9001}
 scripts=(Database/WebReport.sql)
 for s in "$@"; do scripts+=("$(realpath "$s")"); done
-[ -f "$SITE/bin/WebReport.dll" ] || dotnet build WebReport.csproj -v q -nologo
+dotnet build WebReport.csproj -v q -nologo >/dev/null
 dotnet build stubs/SqlServer -o stubs/SqlServer/bin/out -v q -nologo >/dev/null
 dotnet build stubs/CrmService -o stubs/CrmService/bin/out -v q -nologo >/dev/null
 run=$(mktemp -d)
