@@ -23,11 +23,6 @@ namespace AjaxControlToolkit
             _show = true;
         }
 
-        public void Hide()
-        {
-            _show = false;
-        }
-
         private string clientId(string id)
         {
             Control control = string.IsNullOrEmpty(id) ? null : NamingContainer.FindControl(id);
