@@ -62,7 +62,7 @@ public class TSqlEngine : IDisposable
     }
 
     /// <summary>Applies f to the text outside string literals; strips comments and the N of N'...'.</summary>
-    private static string Code(string sql, Func<string, string> f)
+    public static string Code(string sql, Func<string, string> f)
     {
         StringBuilder result = new StringBuilder(), code = new StringBuilder();
         for (int i = 0; i < sql.Length; i++)

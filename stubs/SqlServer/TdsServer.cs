@@ -1,14 +1,17 @@
 // Stand-in for SQL Server (stubs/SqlServer): a TDS server on 127.0.0.1 over SQLite, for Back end's runs and tests.
 // Start: dotnet run --project stubs/SqlServer -- <port> <user> <password> <database> [script.sql ...]
-// It checks the login (user, password, database) like SQL Server (error 18456), runs the T-SQL batches through
-// TSqlEngine, returns SQL errors as SQL errors and supports transaction-manager requests.
+// It checks the login (user, password, database) like SQL Server (error 18456), runs the T-SQL batches and the
+// parameterized sp_executesql requests through TSqlEngine, returns SQL errors as SQL errors and supports
+// transaction-manager requests.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 public static class TdsServer
@@ -64,7 +67,7 @@ public static class TdsServer
                         Send(stream, response);
                         return;
                     }
-                    else if (type == 0x01 || type == 0x0E)
+                    else if (type == 0x01 || type == 0x03 || type == 0x0E)
                         Request(engine, type, message, response);
                     else if (type == 0x06)
                         response.Done(0x20, 0);
@@ -90,6 +93,7 @@ public static class TdsServer
         }
         response.EnvChange(1, database, "master");
         response.EnvChange(4, "4096", "4096");
+        response.EnvChange(7, Tokens.collation, new byte[0]);
         response.LoginAck(m.Skip(4).Take(4).Reverse().ToArray());
         response.Done(0, 0);
         return true;
@@ -113,7 +117,7 @@ public static class TdsServer
                 return;
             }
             List<ResultSet> results = new List<ResultSet>();
-            engine.Execute(Encoding.Unicode.GetString(m, headers, m.Length - headers), results.Add);
+            engine.Execute(type == 0x03 ? Rpc(m, headers) : Encoding.Unicode.GetString(m, headers, m.Length - headers), results.Add);
             for (int i = 0; i < results.Count; i++)
             {
                 if (results[i].Names.Count > 0)
@@ -128,6 +132,74 @@ public static class TdsServer
             response.Error(ex is Microsoft.Data.Sqlite.SqliteException s && s.SqliteErrorCode > 1000 ? s.SqliteErrorCode : 50000, 16, ex.Message);
             response.Done(0x02, 0);
         }
+    }
+
+    /// <summary>An sp_executesql request as one batch: its statement with each parameter's value in its place.</summary>
+    private static string Rpc(byte[] m, int at)
+    {
+        BinaryReader r = new BinaryReader(new MemoryStream(m, at, m.Length - at));
+        if (r.ReadUInt16() != 0xFFFF || r.ReadUInt16() != 10)
+            throw new NotSupportedException("Only sp_executesql requests are supported.");
+        r.ReadUInt16();
+        List<string> values = new List<string>();
+        Dictionary<string, string> parameters = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        while (r.BaseStream.Position < r.BaseStream.Length)
+        {
+            string name = Encoding.Unicode.GetString(r.ReadBytes(r.ReadByte() * 2)).TrimStart('@');
+            r.ReadByte();
+            string value = Literal(r);
+            values.Add(value);
+            parameters[name] = value;
+        }
+        string statement = values[0].Substring(1, values[0].Length - 2).Replace("''", "'");
+        return TSqlEngine.Code(statement, c => Regex.Replace(c, @"@(\w+)", p => parameters.ContainsKey(p.Groups[1].Value) ? parameters[p.Groups[1].Value] : p.Value));
+    }
+
+    /// <summary>Reads a parameter's type and value and gives the value as a T-SQL literal.</summary>
+    private static string Literal(BinaryReader r)
+    {
+        byte type = r.ReadByte();
+        if (type == 0xE7 || type == 0x63)
+        {
+            bool plp = type == 0xE7 && r.ReadUInt16() == 0xFFFF;
+            if (type == 0x63)
+                r.ReadInt32();
+            r.ReadBytes(5);
+            long length = type == 0x63 ? r.ReadInt32() : plp ? r.ReadInt64() : r.ReadUInt16();
+            if (length == -1 || (!plp && type == 0xE7 && length == 0xFFFF))
+                return "null";
+            MemoryStream text = new MemoryStream();
+            if (plp)
+                for (int chunk; (chunk = r.ReadInt32()) > 0; )
+                    text.Write(r.ReadBytes(chunk), 0, chunk);
+            else
+                text.Write(r.ReadBytes((int)length), 0, (int)length);
+            return "'" + Encoding.Unicode.GetString(text.ToArray()).Replace("'", "''") + "'";
+        }
+        r.ReadByte();
+        byte scale = 0;
+        if (type == 0x6A || type == 0x6C)
+        {
+            r.ReadByte();
+            scale = r.ReadByte();
+        }
+        byte[] v = r.ReadBytes(r.ReadByte());
+        if (v.Length == 0)
+            return "null";
+        switch (type)
+        {
+            case 0x26: return v.Length == 1 ? v[0].ToString() : v.Length == 2 ? BitConverter.ToInt16(v, 0).ToString() : v.Length == 4 ? BitConverter.ToInt32(v, 0).ToString() : BitConverter.ToInt64(v, 0).ToString();
+            case 0x68: return v[0].ToString();
+            case 0x6D: return (v.Length == 4 ? BitConverter.ToSingle(v, 0) : BitConverter.ToDouble(v, 0)).ToString("R", CultureInfo.InvariantCulture);
+            case 0x6A:
+            case 0x6C:
+                byte[] magnitude = v.Skip(1).Concat(new byte[12]).ToArray();
+                return new decimal(BitConverter.ToInt32(magnitude, 0), BitConverter.ToInt32(magnitude, 4), BitConverter.ToInt32(magnitude, 8), v[0] == 0, scale).ToString(CultureInfo.InvariantCulture);
+            case 0x6F:
+                DateTime date = new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(v, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(v, 4) / 0.3));
+                return "'" + date.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
+        }
+        throw new NotSupportedException("Parameter type 0x" + type.ToString("X2") + " is not supported.");
     }
 
     /// <summary>Reads one message (all its packets); null at the end of the stream.</summary>
@@ -177,7 +249,7 @@ public static class TdsServer
 /// <summary>A server response as TDS tokens.</summary>
 public class Tokens
 {
-    private static readonly byte[] collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+    public static readonly byte[] collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
     private readonly MemoryStream ms = new MemoryStream();
     private readonly BinaryWriter w;
 
