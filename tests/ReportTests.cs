@@ -8,19 +8,19 @@ public class ReportTests
 {
     private static readonly string _ = Database.ConnectionString;
 
-    private static List<Tuple<string, object>> arguments()
+    private static List<Tuple<string, object>> arguments(string region = "South")
     {
         return new List<Tuple<string, object>> { Tuple.Create("ReportId", (object)1), Tuple.Create("UserId", (object)101L),
-            Tuple.Create("DesignationId", (object)1L), Tuple.Create("Region", (object)"South"), Tuple.Create("fromdate", (object)"2026-12-01") };
+            Tuple.Create("DesignationId", (object)1L), Tuple.Create("Region", (object)region), Tuple.Create("fromdate", (object)"2026-12-01") };
     }
 
-    private static DataTable run(long reportId, out DataTable detail, out DataTable styles, out DataTable groupHeader)
+    private static DataTable run(long reportId, out DataTable detail, out DataTable styles, out DataTable groupHeader, string region = "South")
     {
         DataTable original = new DataTable();
         detail = QueryExecuteObject.dataTable(webcommon.reportDetailSelectQuery + " where wrd_wrh_id=" + reportId + " order by wrd_display_order");
         groupHeader = QueryExecuteObject.dataTable(webcommon.reportColumnGroupHeaderSelectQuery + " where wcgh_wrh_id=" + reportId + " order by wcgh_order");
         styles = webcommon.ReportDataTableStatementStyleColors();
-        return webcommon.executeReportQuery(reportId, arguments(), ref original, ref detail, ref styles, ref groupHeader);
+        return webcommon.executeReportQuery(reportId, arguments(region), ref original, ref detail, ref styles, ref groupHeader);
     }
 
     private static string[] column(DataTable dt, string name, string filter)
@@ -64,6 +64,10 @@ public class ReportTests
         DataTable detail, styles, groupHeader;
         DataTable byRegion = run(2, out detail, out styles, out groupHeader);
         Assert.Equal(new[] { "Chandru" }, column(byRegion, "customer", "istotalrow=0"));
+        // the due date that the function lacks stays empty, in its report total too
+        Assert.Equal(new[] { "", "" }, column(byRegion, "due_date", ""));
+        // an argument value goes to the script as it is
+        Assert.Empty(run(2, out detail, out styles, out groupHeader, "Hawke's Bay").Rows);
         DataTable mine = run(3, out detail, out styles, out groupHeader);
         Assert.Equal(new[] { "Babu", "Chandru" }, column(mine, "customer", "istotalrow=0"));
     }
@@ -76,7 +80,11 @@ public class ReportTests
         DataTable rows = QueryExecuteObject.dataTable("select region, customer, qty from sales where sale_id=2");
         Assert.Equal("<script>window.open('SalesDetail.aspx?customer=Babu&from=2026-12-01&company=1');</script>",
             webcommon.getLinkReportURL(1, "customer", rows.Rows[0], arguments()));
+        rows.Rows[0]["customer"] = "D'Souza";
+        Assert.Equal("<script>window.open('SalesDetail.aspx?customer=D%27Souza&from=2026-12-01&company=1');</script>",
+            webcommon.getLinkReportURL(1, "customer", rows.Rows[0], arguments()));
         Assert.Equal("SalesReport.aspx?userid=101&designation=Manager", webcommon.getOpenFromMenuReportURL(1, arguments(), false));
+        Assert.Equal("RegionReport.aspx?sales=0", webcommon.getOpenFromMenuReportURL(2, arguments("Hawke's Bay"), false));
     }
 
     [Fact]
@@ -84,8 +92,10 @@ public class ReportTests
     {
         Assert.Equal("Sales by region", webcommon.getReportTitle(1));
         Assert.Equal("Anand Kumar", webcommon.getReportSubTitle(1, arguments()));
-        Assert.Equal("", webcommon.getReportSubTitle(2, arguments()));
+        Assert.Equal("", webcommon.getReportSubTitle(3, arguments()));
+        Assert.Equal("0", webcommon.getReportSubTitle(2, arguments("Hawke's Bay")));
         Assert.Equal("Acme Traders", webcommon.getBrowserTabTitle(1, arguments()));
+        Assert.Equal("3", webcommon.getBrowserTabTitle(2, arguments("Hawke's Bay")));
         Assert.True(webcommon.getOnClickFilterReportNewTab(1));
         Assert.False(webcommon.getOnClickFilterReportNewTab(2));
         Assert.Equal("Acme Traders", webcommon.getCompanyName(1));

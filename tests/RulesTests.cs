@@ -62,6 +62,8 @@ public class RulesTests
         Assert.Equal("Open!", webcommon.getIfStatementValue(row, ref text)[0]);
         row["status"] = "closed";
         Assert.Equal("Closed", webcommon.getIfStatementValue(row, ref text)[0]);
+        row["status"] = "12\" pipe";
+        Assert.Equal("Closed", webcommon.getIfStatementValue(row, ref text)[0]);
     }
 
     [Fact]

@@ -13,7 +13,7 @@ public static class QueryExecuteObject
         return WebConfigINI.DatabaseConnetion(WebConfigINI.SectionName.WebReportConnection);
     }
 
-    public static DataTable dataTable(string query)
+    public static DataTable dataTable(string query, params SqlParameter[] parameters)
     {
         DataTable dt = new DataTable();
         SqlConnection cn = SQLConnection.open(connectionString());
@@ -21,6 +21,7 @@ public static class QueryExecuteObject
         {
             using (SqlDataAdapter adapter = new SqlDataAdapter(query, cn))
             {
+                adapter.SelectCommand.Parameters.AddRange(parameters);
                 adapter.Fill(dt);
             }
         }
@@ -31,13 +32,14 @@ public static class QueryExecuteObject
         return dt;
     }
 
-    public static object ExecuteScalar(string query)
+    public static object ExecuteScalar(string query, params SqlParameter[] parameters)
     {
         SqlConnection cn = SQLConnection.open(connectionString());
         try
         {
             using (SqlCommand cmd = new SqlCommand(query, cn))
             {
+                cmd.Parameters.AddRange(parameters);
                 return cmd.ExecuteScalar();
             }
         }

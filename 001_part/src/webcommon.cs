@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -70,6 +72,7 @@ public static class webcommon
             "left join web_report_detail as wrdCN on wrdCN.wrd_id=wrcs.wrcs_conditional_wrd_id " +
             "left join web_report_detail as wrdRN on wrdRN.wrd_id=wrcs.wrcs_result_wrd_id";
 
+    [ThreadStatic]
     private static string[] GroupsColumnNames;
 
     public static string[] getIfStatementValue(DataRow drResult, ref DataRow[] drsStatement)
@@ -104,7 +107,7 @@ public static class webcommon
             if (wrcs_statement_field.Trim().Length > 0)
                 StatementValue = drResult[wrcs_statement_field].ToString();
             if (wrcs_statement_dataType.Trim().ToLower().Equals("string") && StatementValue.Trim().Length > 0)
-                StatementValue = "\"" + StatementValue + "\"";
+                StatementValue = "@\"" + StatementValue.Replace("\"", "\"\"") + "\"";
 
             string ConditionValue = "";
             if (StatementValue.Trim().Length > 0)
@@ -113,15 +116,15 @@ public static class webcommon
                 if (wrcs_conditional_wrd_field_name.Trim().Length > 0)
                     ConditionValue = drResult[wrcs_conditional_wrd_field_name].ToString();
                 if (wrcs_conditional_datatype.Trim().ToLower().Equals("string"))
-                    ConditionValue = "\"" + ConditionValue + "\"";
+                    ConditionValue = "@\"" + ConditionValue.Replace("\"", "\"\"") + "\"";
                 else if (wrcs_statement_dataType.Trim().ToLower().Equals("string") && StatementValue.Trim().Length > 0)
-                    ConditionValue = "\"" + ConditionValue + "\"";
+                    ConditionValue = "@\"" + ConditionValue.Replace("\"", "\"\"") + "\"";
             }
 
             string ResultValue = wrcs_result_value;
             if (wrcs_result_wrd_field_name.Trim().Length > 0)
                 ResultValue = drResult[wrcs_result_wrd_field_name].ToString();
-            ResultValue = "\"" + ResultValue + "§" + wrcs_result_fontstyle + "§" + wrcs_result_forecolor + "§" + wrcs_result_backcolor + "§" + (wrcs_result_blink ? 1 : 0) + "§" + wrcs_result_tooltip + "\"";
+            ResultValue = "@\"" + (ResultValue + "§" + wrcs_result_fontstyle + "§" + wrcs_result_forecolor + "§" + wrcs_result_backcolor + "§" + (wrcs_result_blink ? 1 : 0) + "§" + wrcs_result_tooltip).Replace("\"", "\"\"") + "\"";
 
             if (wrcs_statement.Trim().ToLower().Equals("else"))
             {
@@ -212,12 +215,13 @@ public static class webcommon
         };
         try
         {
-            var webClient = new WebClient();
-            webClient.Headers["Content-type"] = "application/json";
-            webClient.Encoding = Encoding.UTF8;
-            var res = webClient.UploadString(WebConfigINI.value(WebConfigINI.SectionName.GeneralConfig, WebConfigINI.SettingName.CrmUrl) + "/GetCRMLogin", "POST", request);
-            webClient.Dispose();
-            result = CRMDataContract.json_To_objCRMLogin(res);
+            using (var webClient = new WebClient())
+            {
+                webClient.Headers["Content-type"] = "application/json";
+                webClient.Encoding = Encoding.UTF8;
+                var res = webClient.UploadString(WebConfigINI.value(WebConfigINI.SectionName.GeneralConfig, WebConfigINI.SettingName.CrmUrl) + "/GetCRMLogin", "POST", request);
+                result = CRMDataContract.json_To_objCRMLogin(res);
+            }
         }
         catch (WebException ex)
         {
@@ -231,7 +235,7 @@ public static class webcommon
     public static void showAlertMessage(System.Web.UI.Control control, System.Type type, string message)
     {
         ScriptManager.RegisterClientScriptBlock(control, type.GetType(), "alertMessage",
-                "alert('Error : " + message + "').value = '';", true);
+                "alert('Error : " + HttpUtility.JavaScriptStringEncode(message) + "').value = '';", true);
     }
 
     public static string roundoffNumber(string value, int decimalvalue)
@@ -271,8 +275,8 @@ public static class webcommon
         if (isZeroValueToEmpty)
         {
             double val = 0;
-            double.TryParse(result, out val);
-            if (val.Equals(0))
+            bool isNumber = double.TryParse(result, out val);
+            if (isNumber && val.Equals(0))
                 result = "";
         }
         return result;
@@ -457,12 +461,13 @@ public static class webcommon
                     else if (redirectSqlScriptValue.Length > 0)
                     {
                         string sqlScript = redirectSqlScriptValue;
+                        List<SqlParameter> parameters = new List<SqlParameter>();
                         foreach (Tuple<string, object> tVal in argumentVariableNameAndValue)
                         {
                             if (sqlScript.Contains("$" + tVal.Item1.ToLower()))
-                                sqlScript = sqlScript.Replace("$" + tVal.Item1.ToLower(), tVal.Item2.ToString());
+                                sqlScript = sqlParameter(sqlScript, "$" + tVal.Item1.ToLower(), tVal.Item2, parameters);
                         }
-                        object ologinId = QueryExecuteObject.ExecuteScalar(sqlScript);
+                        object ologinId = QueryExecuteObject.ExecuteScalar(sqlScript, parameters.ToArray());
                         if (ologinId != null)
                             pValue = ologinId.ToString();
                     }
@@ -552,25 +557,27 @@ public static class webcommon
                         else if (redirectSqlScriptValue.Length > 0)
                         {
                             string sqlScript = redirectSqlScriptValue;
+                            List<SqlParameter> parameters = new List<SqlParameter>();
                             foreach (DataColumn dc in linkDataRow.Table.Columns)
                             {
                                 if (sqlScript.Contains("@" + dc.ColumnName.ToLower()))
-                                    sqlScript = sqlScript.Replace("@" + dc.ColumnName.ToLower(), linkDataRow[dc.ColumnName].ToString());
+                                    sqlScript = sqlParameter(sqlScript, "@" + dc.ColumnName.ToLower(), linkDataRow[dc.ColumnName], parameters);
                             }
                             foreach (Tuple<string, object> tVal in argumentVariableNameAndValue)
                             {
                                 if (sqlScript.Contains("$" + tVal.Item1.ToLower()))
-                                    sqlScript = sqlScript.Replace("$" + tVal.Item1.ToLower(), tVal.Item2.ToString());
+                                    sqlScript = sqlParameter(sqlScript, "$" + tVal.Item1.ToLower(), tVal.Item2, parameters);
                             }
-                            object ologinId = QueryExecuteObject.ExecuteScalar(sqlScript);
+                            object ologinId = QueryExecuteObject.ExecuteScalar(sqlScript, parameters.ToArray());
                             if (ologinId != null)
                                 pValue = ologinId.ToString();
                         }
-                        result += pValue;
+                        result += Uri.EscapeDataString(pValue);
                     }
                 }
             }
-            result += "');</script>";
+            if (result.Length > 0)
+                result += "');</script>";
         }
         catch (Exception e)
         {
@@ -624,12 +631,13 @@ public static class webcommon
             foreach (DataRow odr in dtReportHeader.Rows)
             {
                 string sReportQuery = odr["wrh_sub_title"].ToString();
+                List<SqlParameter> parameters = new List<SqlParameter>();
                 foreach (Tuple<string, object> tVal in argumentVariableNameAndValue)
                 {
                     if (sReportQuery.Trim().Contains("$" + tVal.Item1.ToLower()))
-                        sReportQuery = sReportQuery.Replace("$" + tVal.Item1.ToLower(), tVal.Item2.ToString());
+                        sReportQuery = sqlParameter(sReportQuery, "$" + tVal.Item1.ToLower(), tVal.Item2, parameters);
                 }
-                result = QueryExecuteObject.ExecuteScalar(sReportQuery);
+                result = QueryExecuteObject.ExecuteScalar(sReportQuery, parameters.ToArray());
                 break;
             }
         }
@@ -651,12 +659,13 @@ public static class webcommon
             foreach (DataRow odr in dtReportHeader.Rows)
             {
                 string sReportQuery = odr["wrh_browser_tab_title"].ToString();
+                List<SqlParameter> parameters = new List<SqlParameter>();
                 foreach (Tuple<string, object> tVal in argumentVariableNameAndValue)
                 {
                     if (sReportQuery.Contains("$" + tVal.Item1.ToLower()))
-                        sReportQuery = sReportQuery.Replace("$" + tVal.Item1.ToLower(), tVal.Item2.ToString());
+                        sReportQuery = sqlParameter(sReportQuery, "$" + tVal.Item1.ToLower(), tVal.Item2, parameters);
                 }
-                result = QueryExecuteObject.ExecuteScalar(sReportQuery);
+                result = QueryExecuteObject.ExecuteScalar(sReportQuery, parameters.ToArray());
                 break;
             }
         }
@@ -669,6 +678,15 @@ public static class webcommon
         return "";
     }
 
+    // puts a parameter in place of the name (and of the name in quotes) in the sql script
+    private static string sqlParameter(string sqlScript, string name, object value, List<SqlParameter> parameters)
+    {
+        string parameterName = "@_parameter" + parameters.Count;
+        string result = Regex.Replace(sqlScript, "'" + Regex.Escape(name) + "'|" + Regex.Escape(name), parameterName, RegexOptions.IgnoreCase);
+        if (!result.Equals(sqlScript))
+            parameters.Add(new SqlParameter(parameterName, value ?? DBNull.Value));
+        return result;
+    }
 
     public static DataTable executeReportQuery(long reportId, List<Tuple<string, object>> argumentVariableNameAndValue, ref DataTable orgionalData,
             ref DataTable dtReportDetail, ref DataTable dtColumnStatmentStyleColors, ref DataTable dtReportGridColumnGroupHeaderDataTable)
@@ -683,6 +701,7 @@ public static class webcommon
                 string sReportQuery = odr["wrh_script"].ToString();
                 string[] sArgument = odr["wrh_script_argument"].ToString().Split(',');
                 string sScriptArg = sScriptType.Equals("P") ? "" : odr["wrh_script_argument"].ToString();
+                List<SqlParameter> parameters = new List<SqlParameter>();
                 if (sScriptType.Equals("P"))
                 {
                     foreach (string argName in sArgument)
@@ -694,7 +713,7 @@ public static class webcommon
                                 if (argName.ToLower().Replace("'", "").Equals("$" + tVal.Item1.ToLower()))
                                 {
                                     sScriptArg += (sScriptArg.Trim().Length > 0 ? "," : "")
-                                            + argName.ToLower().Replace("$" + tVal.Item1.ToLower(), tVal.Item2.ToString());
+                                            + sqlParameter(argName, "$" + tVal.Item1.ToLower(), tVal.Item2, parameters);
                                     break;
                                 }
                             }
@@ -709,15 +728,15 @@ public static class webcommon
                 {
                     foreach (Tuple<string, object> tVal in argumentVariableNameAndValue)
                     {
-                        sScriptArg = sScriptArg.ToLower().Replace("$" + tVal.Item1.ToLower(),
-                                tVal.Item2 == null ? DBNull.Value.ToString() : tVal.Item2.ToString());
+                        sScriptArg = sqlParameter(sScriptArg, "$" + tVal.Item1.ToLower(),
+                                tVal.Item2 == null ? DBNull.Value.ToString() : tVal.Item2, parameters);
                     }
                 }
 
                 if (sScriptType.Trim().Equals("P"))
-                    result = QueryExecuteObject.dataTable("execute " + sReportQuery + " " + sScriptArg);
+                    result = QueryExecuteObject.dataTable("execute " + sReportQuery + " " + sScriptArg, parameters.ToArray());
                 else
-                    result = QueryExecuteObject.dataTable("select * from " + (sScriptType.Equals("FT") ? "dbo." : "") + sReportQuery + " " + sScriptArg);
+                    result = QueryExecuteObject.dataTable("select * from " + (sScriptType.Equals("FT") ? "dbo." : "") + sReportQuery + " " + sScriptArg, parameters.ToArray());
 
                 foreach (DataColumn dc in result.Columns)
                 {
@@ -817,7 +836,7 @@ public static class webcommon
                             dc.DataType = typeof(string);
                         }
 
-                        dc.DefaultValue = 0;
+                        dc.DefaultValue = dc.DataType == typeof(DateTime) ? (object)DBNull.Value : 0;
                         dtReportResutl.Columns.Add(dc);
                     }
                 }
@@ -1222,7 +1241,7 @@ public static class webcommon
                                 calcValue = dtReportResutl.Compute("sum([" + wrd_field_name + "])", wrd_report_total ? "IsGroupRow=0 and IsGroupTotalRow=0" : "");
                         }
 
-                        nrow[wrd_field_name] = calcValue;
+                        nrow[wrd_field_name] = calcValue ?? DBNull.Value;
                     }
                 }
 

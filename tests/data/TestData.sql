@@ -27,7 +27,8 @@ end
 GO
 insert into web_report_header (wrh_id, wrh_name, wrh_script, wrh_script_argument, wrh_sub_title, wrh_browser_tab_title, wrh_filter_new_tab)
     values (1, 'Sales by region', 'vw_sales', '', 'select wru_name from web_report_user where wru_code=$userid', 'select cmp_name from company_master where cmp_id=1', 1);
-insert into web_report_header (wrh_id, wrh_name, wrh_script, wrh_script_argument) values (2, 'Region sales', 'ufn_sales_by_region', '(''$region'')');
+insert into web_report_header (wrh_id, wrh_name, wrh_script, wrh_script_argument, wrh_sub_title, wrh_browser_tab_title) values (2, 'Region sales', 'ufn_sales_by_region', '(''$region'')',
+    'select count(*) from sales where region=''$region''', 'select count(*) from sales where region<>''$region''');
 insert into web_report_header (wrh_id, wrh_name, wrh_script, wrh_script_argument) values (3, 'My sales', 'usp_sales_for_user', '$userid,4');
 -- report 1: groups by region, totals, custom columns, a statement, a hidden column and a missing non-fixed column
 insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype, wrd_group_total, wrd_report_total, wrd_total_caption, wrd_is_custom_column, wrd_custom_column_process_type, wrd_visible, wrd_is_non_fixed_column)
@@ -69,13 +70,18 @@ insert into web_link_report values (4, 1, 12, '', 'company', '', 'select cmp_id 
 insert into web_report_open_from_menu values (1, 1, 'SalesReport.aspx', '', '', '', '');
 insert into web_report_open_from_menu values (2, 1, '', 'userid', '$userid', '', '');
 insert into web_report_open_from_menu values (3, 1, '', 'designation', '', 'select dsm_name from designation_master where dsm_id=$designationid', '');
--- reports 2 and 3 show region, customer and qty
+insert into web_report_open_from_menu values (4, 2, 'RegionReport.aspx', '', '', '', '');
+insert into web_report_open_from_menu values (5, 2, '', 'sales', '', 'select count(*) from sales where region=''$region''', '');
+-- reports 2 and 3 show region, customer and qty; report 2 also a due date that the function lacks, with a report total,
+-- report 3 a hidden bonus that the procedure lacks, hidden when empty
 insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype) values (31, 2, 'Region', 1, 'region', 'string');
 insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype) values (32, 2, 'Customer', 2, 'customer', 'string');
 insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype) values (33, 2, 'Qty', 3, 'qty', 'int');
+insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype, wrd_report_total) values (34, 2, 'Due', 4, 'due_date', 'date', 1);
 insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype) values (41, 3, 'Region', 1, 'region', 'string');
 insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype) values (42, 3, 'Customer', 2, 'customer', 'string');
 insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype) values (43, 3, 'Qty', 3, 'qty', 'int');
+insert into web_report_detail (wrd_id, wrd_wrh_id, wrd_caption, wrd_display_order, wrd_field_name, wrd_field_datatype, wrd_visible, wrd_hide_empty_zero) values (44, 3, 'Bonus', 4, 'bonus', 'int', 0, 1);
 GO
 -- menus: Reports (Sales by region, a divider, My sales) for user 101; Settings (Menu Settings) for super admins
 insert into web_report_menus (wrm_id, wrm_name, wrm_parent_id, wrm_order) values (1, 'Reports', 0, 1);
@@ -88,6 +94,8 @@ insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designat
 insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id) values (101, 2, 1);
 insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id) values (101, 3, 1);
 insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id) values (101, 4, 1);
+-- while user 104 has menu 1, granting menu 1 to user 103 fails
+create unique index ux_web_report_user_menu_103 on web_report_user_menu (wrum_menu_id) where wrum_user_id in (103, 104);
 GO
 -- report 1 grid styles and number formats
 insert into web_report_grid_properties (wrgp_wrh_id, wrgp_type, wrgp_ref_id, wrgp_fore_color, wrgp_back_color, wrgp_font_bold) values (1, 'CH', 0, 'White', '#003366', 1);
