@@ -70,6 +70,8 @@ public class SiteTests : IDisposable
         Assert.Equal("Invalid password", browser.Text("lblError"));
         Assert.Equal("/Login.aspx", login("anand", "pass1", "2"));
         Assert.Equal("Invalid User", browser.Text("lblError"));
+        Assert.Equal("/Login.aspx", login("bala", "PRwl9hkLdACc5V5AJig5zw==", "2"));
+        Assert.Equal("Invalid password", browser.Text("lblError"));
         Assert.Equal("/dashboard.aspx", login("bala", "pass2", "2"));
         Assert.Equal("/dashboard.aspx", login("anand", "pass1", "1"));
     }
@@ -124,6 +126,8 @@ public class SiteTests : IDisposable
     {
         browser.Get("Maintenance.aspx?MaintenanceTitle=Down&MaintenanceContent=Soon");
         Assert.Equal(new[] { "Down", "Soon", "" }, new[] { browser.Text("lblHeading"), browser.Text("lblContent"), browser.Text("lblCmpyName") });
+        browser.Get("Maintenance.aspx?MaintenanceTitle=" + Uri.EscapeDataString("R&D: back in < 2 hours"));
+        Assert.Contains(">R&amp;D: back in &lt; 2 hours<", browser.Html);
         browser.Get("Maintenance.aspx");
         Assert.Equal(new[] { "Closed today", "Back tomorrow", "Acme Traders", "Anna Nagar , Chennai , 600040" },
             new[] { browser.Text("lblHeading"), browser.Text("lblContent"), browser.Text("lblCmpyName"), browser.Text("lblPincode") });

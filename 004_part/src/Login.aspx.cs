@@ -27,7 +27,7 @@ public partial class Login : System.Web.UI.Page, IRequiresSessionState
                 if (maintenanceTitle.Equals("") && maintenanceContent.Equals(""))
                     Response.Redirect("ConfigDBSettings.aspx");
                 else
-                    Response.Redirect("Maintenance.aspx?MaintenanceTitle=" + maintenanceTitle + "&MaintenanceContent=" + maintenanceContent);
+                    Response.Redirect("Maintenance.aspx?MaintenanceTitle=" + HttpUtility.UrlEncode(maintenanceTitle) + "&MaintenanceContent=" + HttpUtility.UrlEncode(maintenanceContent));
             }
 
             if (WebConfigINI.value(WebConfigINI.SectionName.WebReportConfig, WebConfigINI.SettingName.Maintenance).Equals("1"))
@@ -122,7 +122,7 @@ public partial class Login : System.Web.UI.Page, IRequiresSessionState
                 string encyPass = CryptoGraphy.EncryptText(txtPwd.Text);
                 if (!active) { this.lblError.Text = "Login portal deactivated."; return; }
                 bool isValidPassword = false;
-                if (password.Equals(this.txtPwd.Text))
+                if (password.Equals(this.txtPwd.Text) && !isEncryptedText(password))
                     isValidPassword = true;
                 if (!isValidPassword && password.Equals(encyPass))
                     isValidPassword = true;
@@ -137,9 +137,24 @@ public partial class Login : System.Web.UI.Page, IRequiresSessionState
         catch (Exception ex)
         {
             Log.writeLog(ex);
+            this.lblError.Text = ex.Message;
         }
 
     }
+
+    // a stored password that is encrypted text is only matched by its plain text
+    private static bool isEncryptedText(string text)
+    {
+        try
+        {
+            return CryptoGraphy.EncryptText(CryptoGraphy.DecryptText(text)).Equals(text);
+        }
+        catch (Exception)
+        {
+            return false;
+        }
+    }
+
     protected void btnCancel_Click(object sender, EventArgs e)
     {
         Session.Clear();

@@ -34,9 +34,13 @@ public partial class MainpageSettings : System.Web.UI.Page,IRequiresSessionState
                 Response.Flush();
                 Response.End();
             }
+            catch (System.Threading.ThreadAbortException)
+            {
+            }
             catch (Exception ex)
             {
                 Log.writeLog(ex);
+                Response.StatusCode = 404;
             }
         }
     }
