@@ -93,6 +93,7 @@ public class DashboardTests : IDisposable
         Assert.Contains("display:none;", Regex.Match(browser.Html, "<div id=\"ctl00_ContentPlaceHolder1_Panel1\"[^>]*>").Value);
 
         browser.Post(Content + "lnkb_3", null, false);
+        Assert.Contains(">Qty</th>", browser.Html);
         Assert.NotNull(cell("Babu"));
         Assert.NotNull(cell("Chandru"));
         Assert.Null(cell("Anbu"));
@@ -147,7 +148,15 @@ public class DashboardTests : IDisposable
         browser.Post(string.Format(menu, 5), new Dictionary<string, string> { { string.Format(menu, 5), null } }, false);
         Assert.Equal(3, checkedBoxes("chkRowMenu"));
 
-        browser.Post(Content + "btnSave", new Dictionary<string, string> { { Content + "gvUserInfo$ctl02$chkRowUser", "on" } });
+        // when one user's grant fails, no user's menus change and the error is shown
+        string bala = Content + "gvUserInfo$ctl02$chkRowUser", chitra = Content + "gvUserInfo$ctl03$chkRowUser";
+        QueryExecuteObject.BeginCommit(new List<string> { "insert into web_report_user_menu (wrum_user_id, wrum_menu_id) values (104, 1)" }, Database.ConnectionString);
+        browser.Post(Content + "btnSave", new Dictionary<string, string> { { bala, "on" }, { chitra, "on" } });
+        QueryExecuteObject.BeginCommit(new List<string> { "delete from web_report_user_menu where wrum_user_id=104" }, Database.ConnectionString);
+        Assert.Contains("alert('Error : ", browser.Html);
+        Assert.Empty(menuIds(102));
+
+        browser.Post(Content + "btnSave", new Dictionary<string, string> { { bala, "on" }, { chitra, null } });
         Assert.Contains("alert('Menu Settings Changed Successfully')", browser.Html);
         Assert.Equal(new[] { "1", "2", "4" }, menuIds(102));
         Assert.Empty(menuIds(103));

@@ -287,9 +287,9 @@ public partial class MenuSettings : System.Web.UI.Page
                     }
                 }
             }
+            List<string> _listcommand = new List<string >();
             foreach (string _userid in _userIds)
             {
-                List<string> _listcommand = new List<string >();
                 foreach (string _menu in _notSelectedMenu)
                 {
                     string _deletecmd = "delete from web_report_user_menu where wrum_user_id=" + SqlText(_userid) + " and wrum_menu_id=" + SqlText(_menu);
@@ -306,9 +306,8 @@ public partial class MenuSettings : System.Web.UI.Page
                     string _insercmd = "insert into web_report_user_menu (wrum_user_id,wrum_menu_id,wrum_user_designation_id,wrum_super_admin,wrum_createddate) values(" + SqlText(_userid) + "," + SqlText(_item) + "," + SqlText(ddlUserType.SelectedValue) + ",0,getdate())";
                     _listcommand.Add(_insercmd);
                 }
-                
-                QueryExecuteObject.BeginCommit(_listcommand, WebConfigINI.DatabaseConnetion(WebConfigINI.SectionName.WebReportConnection));
             }
+            QueryExecuteObject.BeginCommit(_listcommand, WebConfigINI.DatabaseConnetion(WebConfigINI.SectionName.WebReportConnection));
 
 
             ClientScript.RegisterStartupScript(this.Page.GetType(), "alert", "alert('Menu Settings Changed Successfully');window.location='MenuSettings.aspx';", true);
@@ -317,6 +316,7 @@ public partial class MenuSettings : System.Web.UI.Page
         catch (Exception ex)
         {
             Log.writeLog(ex);
+            ClientScript.RegisterStartupScript(this.Page.GetType(), "alert", "alert('Error : " + HttpUtility.JavaScriptStringEncode(ex.Message) + "');", true);
         }
     }
 
@@ -326,7 +326,7 @@ public partial class MenuSettings : System.Web.UI.Page
         try
         {
             DataTable _data = QueryExecuteObject.dataTable("select * from dbo.ufn_web_report_user()");
-            DataRow[] rows = _data.Select("designationid=" + ddlUserType.SelectedValue);
+            DataRow[] rows = ddlUserType.SelectedIndex > 0 ? _data.Select("designationid=" + ddlUserType.SelectedValue) : new DataRow[0];
             if (rows.Length > 0)
                 _data = rows.CopyToDataTable();
             else

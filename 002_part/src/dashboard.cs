@@ -374,7 +374,7 @@ public partial class dashboard : System.Web.UI.Page
                 }
             }
             int columncount = UniquePageIdControl.OrginalPageGridView.Columns.Count - 1;
-            if (!isvisilble)
+            if (!isvisilble && isshowcolumn)
             {
                 gridcolumnshow.Add(columncount);
             }
@@ -430,7 +430,7 @@ public partial class dashboard : System.Web.UI.Page
             for (int i = 0; i < gvReportDetail.Columns.Count; i++)
             {
                 string columncaption = gvReportDetail.Columns[i].HeaderText;
-                DataRow[] filterdept = UniquePageIdControl.ReportDetailDataTable.Select("wrd_caption='" + columncaption + "'");
+                DataRow[] filterdept = UniquePageIdControl.ReportDetailDataTable.Select("wrd_caption='" + columncaption.Replace("'", "''") + "'");
                 if (filterdept.Length > 0)
                 {
                     GridProperties GridPropertiesObject = new GridProperties("CH", Convert.ToInt32(filterdept[0]["wrd_id"].ToString()), UniquePageIdControl.ReportGridPropertiesDataTable, null);
@@ -505,7 +505,7 @@ public partial class dashboard : System.Web.UI.Page
                 {
                     i1++;
                     string columncaption = gvReportDetail.Columns[i1].HeaderText;
-                    DataRow[] filterdept = UniquePageIdControl.ReportDetailDataTable.Select("wrd_caption='" + columncaption + "'");
+                    DataRow[] filterdept = UniquePageIdControl.ReportDetailDataTable.Select("wrd_caption='" + columncaption.Replace("'", "''") + "'");
                     if (filterdept.Length > 0)
                     {
                         int reportdetailid= Convert.ToInt32(filterdept[0]["wrd_id"].ToString());
@@ -648,6 +648,7 @@ public partial class dashboard : System.Web.UI.Page
                 if (drs.Length > 0)
                 {
                     GridViewRow row = new GridViewRow(0, 0, DataControlRowType.DataRow, DataControlRowState.Insert);
+                    row.TableSection = TableRowSection.TableHeader;
                     foreach (DataRow dr in drs)
                     {
                         int headerid = Convert.ToInt32(dr["wcgh_id"].ToString());
@@ -672,7 +673,7 @@ public partial class dashboard : System.Web.UI.Page
                     gvReportDetail.Controls[0].Controls.AddAt(0, row);
                 }
                 gvReportDetail.UseAccessibleHeader = true;
-                gvReportDetail.HeaderRow.TableSection = TableRowSection.TableHeader;
+                e.Row.TableSection = TableRowSection.TableHeader;
             }
         }
         catch (Exception ex)
