@@ -179,6 +179,7 @@ public static class WebConfigINI
 
         connstr_builder.ApplicationName = "EntityFramework";
         connstr_builder.MultipleActiveResultSets = true;
+        connstr_builder.Enlist = false;
 
         return connstr_builder.ConnectionString;
     }
@@ -200,6 +201,7 @@ public static class WebConfigINI
 
         connstr_builder.ApplicationName = "EntityFramework";
         connstr_builder.MultipleActiveResultSets = true;
+        connstr_builder.Enlist = false;
 
         return connstr_builder.ConnectionString;
     }
