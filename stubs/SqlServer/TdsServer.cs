@@ -5,7 +5,6 @@
 // transaction-manager requests.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -141,65 +140,36 @@ public static class TdsServer
         if (r.ReadUInt16() != 0xFFFF || r.ReadUInt16() != 10)
             throw new NotSupportedException("Only sp_executesql requests are supported.");
         r.ReadUInt16();
-        List<string> values = new List<string>();
+        string statement = null;
         Dictionary<string, string> parameters = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         while (r.BaseStream.Position < r.BaseStream.Length)
         {
             string name = Encoding.Unicode.GetString(r.ReadBytes(r.ReadByte() * 2)).TrimStart('@');
             r.ReadByte();
-            string value = Literal(r);
-            values.Add(value);
-            parameters[name] = value;
+            object value = Value(r);
+            if (statement == null)
+                statement = (string)value;
+            else
+                parameters[name] = value == null ? "null" : value is string ? "'" + ((string)value).Replace("'", "''") + "'" : value.ToString();
         }
-        string statement = values[0].Substring(1, values[0].Length - 2).Replace("''", "'");
         return TSqlEngine.Code(statement, c => Regex.Replace(c, @"@(\w+)", p => parameters.ContainsKey(p.Groups[1].Value) ? parameters[p.Groups[1].Value] : p.Value));
     }
 
-    /// <summary>Reads a parameter's type and value and gives the value as a T-SQL literal.</summary>
-    private static string Literal(BinaryReader r)
+    /// <summary>Reads a parameter's type and value: the site sends text (nvarchar) and whole numbers (int, bigint).</summary>
+    private static object Value(BinaryReader r)
     {
         byte type = r.ReadByte();
-        if (type == 0xE7 || type == 0x63)
+        if (type == 0xE7)
         {
-            bool plp = type == 0xE7 && r.ReadUInt16() == 0xFFFF;
-            if (type == 0x63)
-                r.ReadInt32();
-            r.ReadBytes(5);
-            long length = type == 0x63 ? r.ReadInt32() : plp ? r.ReadInt64() : r.ReadUInt16();
-            if (length == -1 || (!plp && type == 0xE7 && length == 0xFFFF))
-                return "null";
-            MemoryStream text = new MemoryStream();
-            if (plp)
-                for (int chunk; (chunk = r.ReadInt32()) > 0; )
-                    text.Write(r.ReadBytes(chunk), 0, chunk);
-            else
-                text.Write(r.ReadBytes((int)length), 0, (int)length);
-            return "'" + Encoding.Unicode.GetString(text.ToArray()).Replace("'", "''") + "'";
+            r.ReadBytes(2 + 5);
+            int length = r.ReadUInt16();
+            return length == 0xFFFF ? null : Encoding.Unicode.GetString(r.ReadBytes(length));
         }
+        if (type != 0x26)
+            throw new NotSupportedException("Parameter type 0x" + type.ToString("X2") + " is not supported.");
         r.ReadByte();
-        byte scale = 0;
-        if (type == 0x6A || type == 0x6C)
-        {
-            r.ReadByte();
-            scale = r.ReadByte();
-        }
         byte[] v = r.ReadBytes(r.ReadByte());
-        if (v.Length == 0)
-            return "null";
-        switch (type)
-        {
-            case 0x26: return v.Length == 1 ? v[0].ToString() : v.Length == 2 ? BitConverter.ToInt16(v, 0).ToString() : v.Length == 4 ? BitConverter.ToInt32(v, 0).ToString() : BitConverter.ToInt64(v, 0).ToString();
-            case 0x68: return v[0].ToString();
-            case 0x6D: return (v.Length == 4 ? BitConverter.ToSingle(v, 0) : BitConverter.ToDouble(v, 0)).ToString("R", CultureInfo.InvariantCulture);
-            case 0x6A:
-            case 0x6C:
-                byte[] magnitude = v.Skip(1).Concat(new byte[12]).ToArray();
-                return new decimal(BitConverter.ToInt32(magnitude, 0), BitConverter.ToInt32(magnitude, 4), BitConverter.ToInt32(magnitude, 8), v[0] == 0, scale).ToString(CultureInfo.InvariantCulture);
-            case 0x6F:
-                DateTime date = new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(v, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(v, 4) / 0.3));
-                return "'" + date.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
-        }
-        throw new NotSupportedException("Parameter type 0x" + type.ToString("X2") + " is not supported.");
+        return v.Length == 0 ? null : v.Length == 4 ? BitConverter.ToInt32(v, 0) : v.Length == 8 ? (object)BitConverter.ToInt64(v, 0) : v.Length == 2 ? BitConverter.ToInt16(v, 0) : v[0];
     }
 
     /// <summary>Reads one message (all its packets); null at the end of the stream.</summary>
