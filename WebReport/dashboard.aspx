@@ -1,4 +1,4 @@
-<%@ Page Title="Dashboard" Language="C#" MasterPageFile="~/MasterPage.master" AutoEventWireup="true" CodeBehind="dashboard.cs" Inherits="dashboard" %>
+<%@ Page Title="Dashboard" Language="C#" MasterPageFile="~/MasterPage.master" AutoEventWireup="true" CodeBehind="dashboard.aspx.cs" Inherits="dashboard" %>
 <%@ Register Src="~/UserControl/UniquePageIdControl.ascx" TagPrefix="uc" TagName="UniquePageIdControl" %>
 <asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
     <asp:ScriptManager ID="ScriptManager1" runat="server" />

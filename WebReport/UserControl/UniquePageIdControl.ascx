@@ -1,1 +1,1 @@
-<%@ Control Language="C#" AutoEventWireup="true" CodeBehind="UserControl_UniquePageIdControl.ascx.cs" Inherits="UserControl_UniquePageIdControl" %>
+<%@ Control Language="C#" AutoEventWireup="true" CodeBehind="UniquePageIdControl.ascx.cs" Inherits="UserControl_UniquePageIdControl" %>
