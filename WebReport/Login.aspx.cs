@@ -19,11 +19,11 @@ public partial class Login : System.Web.UI.Page, IRequiresSessionState
         {
 
             string maintenanceTitle = "", maintenanceContent = "";
-            bool tableError = false;
-            bool initConnection = WebConfigINI.checkWebConfigINI(WebConfigINI.SectionName.WebReportConnection, out maintenanceTitle, out maintenanceContent, out tableError);
+            bool connectionError = false;
+            bool initConnection = WebConfigINI.checkWebConfigINI(WebConfigINI.SectionName.WebReportConnection, out maintenanceTitle, out maintenanceContent, out connectionError);
             if (!initConnection)
             {
-                if (tableError) throw new Exception(maintenanceContent);
+                if (connectionError) throw new Exception(maintenanceContent);
                 if (maintenanceTitle.Equals("") && maintenanceContent.Equals(""))
                     Response.Redirect("ConfigDBSettings.aspx");
                 else
@@ -91,10 +91,10 @@ public partial class Login : System.Web.UI.Page, IRequiresSessionState
                 }
                 else
                 {
-                    List<string> removeOldCopyCompany = new List<string>();
-                    removeOldCopyCompany.Add("delete from web_report_user_menu where wrum_super_admin=1 and wrum_user_id=" + customerId);
-                    removeOldCopyCompany.Add("insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id, wrum_super_admin, wrum_createddate) select " + customerId + ", wrm_id, 0, 1, getdate() from web_report_menus where wrm_is_super_admin_only=1");
-                    QueryExecuteObject.BeginCommit(removeOldCopyCompany, WebConfigINI.DatabaseConnetion(WebConfigINI.SectionName.WebReportConnection));
+                    List<string> copySuperAdminMenus = new List<string>();
+                    copySuperAdminMenus.Add("delete from web_report_user_menu where wrum_super_admin=1 and wrum_user_id=" + customerId);
+                    copySuperAdminMenus.Add("insert into web_report_user_menu (wrum_user_id, wrum_menu_id, wrum_user_designation_id, wrum_super_admin, wrum_createddate) select " + customerId + ", wrm_id, 0, 1, getdate() from web_report_menus where wrm_is_super_admin_only=1");
+                    QueryExecuteObject.BeginCommit(copySuperAdminMenus, WebConfigINI.DatabaseConnetion(WebConfigINI.SectionName.WebReportConnection));
 
                     Session["superadmin"] = "1";
                     Session["userid"] = customerId;

@@ -27,7 +27,7 @@ public partial class MasterPage : System.Web.UI.MasterPage
             }
         }
     }
-    private string dc(string value)
+    private string quote(string value)
     {
         return "\"" + value + "\"";
     }
@@ -36,7 +36,7 @@ public partial class MasterPage : System.Web.UI.MasterPage
     {
         string userId = Session["userid"].ToString();
         List<string> html = new List<string>();
-        html.Add("<ul class=" + dc("nav navbar-nav") + "style=\"margin-top:-13px;\">");
+        html.Add("<ul class=" + quote("nav navbar-nav") + "style=\"margin-top:-13px;\">");
         DataTable menu = QueryExecuteObject.dataTable(webcommon.reportMenuSelectQuery.Replace("@userid", userId));
         DataRow[] pMenu = menu.Select("wrm_parent_id=0", "wrm_order");
 
@@ -98,14 +98,14 @@ public partial class MasterPage : System.Web.UI.MasterPage
         DataRow[] drChild = cDataTable.Select("wrm_parent_id=" + drParent["wrm_id"], "wrm_order");
         if (drChild.Length > 0)
         {
-            html.Add("<a href=" + dc("#") + " class=" + dc("dropdown-toggle") + " data-toggle=" + dc("dropdown") + " Style=" + dc("color:white") + ">" + drParent["wrm_name"] + "<b class=" + dc("caret") + "></b></a>");
+            html.Add("<a href=" + quote("#") + " class=" + quote("dropdown-toggle") + " data-toggle=" + quote("dropdown") + " Style=" + quote("color:white") + ">" + drParent["wrm_name"] + "<b class=" + quote("caret") + "></b></a>");
             if (drChild.Length > 11)
             {
-                html.Add("<ul class=" + dc("dropdown-menu mnscroll") + ">");
+                html.Add("<ul class=" + quote("dropdown-menu mnscroll") + ">");
             }
             else
             {
-                html.Add("<ul class=" + dc("dropdown-menu") + ">");
+                html.Add("<ul class=" + quote("dropdown-menu") + ">");
             }
             foreach (DataRow dr in drChild)
             {
@@ -123,7 +123,7 @@ public partial class MasterPage : System.Web.UI.MasterPage
             bool isDivider = Convert.ToBoolean(drParent["wrm_isdivider"].ToString());
             int screenid = 0; int.TryParse(drParent["wrm_screen_id"].ToString(), out screenid);
             string redirectFileName = drParent["wrm_redirect_file_name"].ToString();
-            if (isDivider) { html.Add("<li class=" + dc("divider") + "></li>"); return; }
+            if (isDivider) { html.Add("<li class=" + quote("divider") + "></li>"); return; }
             else if (screenid.Equals(0) && !redirectFileName.Trim().Equals(""))
             {
                 html.Add("<a href=" + redirectFileName + ">" + drParent["wrm_name"] + "</a>");
@@ -144,13 +144,13 @@ public partial class MasterPage : System.Web.UI.MasterPage
                     }
                     else
                     {
-                        menuURL = dc(menuURL) + " target=" + dc("_blank");
+                        menuURL = quote(menuURL) + " target=" + quote("_blank");
                     }
                     html.Add("<a href=" + menuURL + ">" + drParent["wrm_name"] + "</a>");
                 }
                 else
                 {
-                    html.Add("<a href=" + dc("#") + ">" + drParent["wrm_name"] + "</a>");
+                    html.Add("<a href=" + quote("#") + ">" + drParent["wrm_name"] + "</a>");
                 }
             }
         }

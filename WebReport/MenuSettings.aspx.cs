@@ -45,8 +45,6 @@ public partial class MenuSettings : System.Web.UI.Page
             Log.writeLog(ex);
         }
     }
-    #region untitled
-
 
     public void BindUserInfo()
     {
@@ -343,7 +341,6 @@ public partial class MenuSettings : System.Web.UI.Page
             Log.writeLog(ex);
         }
     }
-    #endregion
 
     protected void gvMenuList_RowDataBound(object sender, GridViewRowEventArgs e)
     {
@@ -405,10 +402,10 @@ public partial class MenuSettings : System.Web.UI.Page
     {
         try
         {
-            LinkButton _lnkDelete = (LinkButton)sender;
+            LinkButton _lnkMenu = (LinkButton)sender;
             UniquePageIdControl.ScreenVariable.Clear();
-            UniquePageIdControl.ScreenVariable.Add(Tuple.Create<string, Object>("UserId", _lnkDelete.CommandArgument));
-            BindPopupGrid(_lnkDelete.CommandArgument);
+            UniquePageIdControl.ScreenVariable.Add(Tuple.Create<string, Object>("UserId", _lnkMenu.CommandArgument));
+            BindPopupGrid(_lnkMenu.CommandArgument);
 
         }
         catch (Exception ex)

@@ -51,10 +51,10 @@ public static class WebConfigINI
             if (pathValue.Trim().Equals(""))
             {
                 string _appPhysicalApplicationPath = HostingEnvironment.ApplicationPhysicalPath;
-                string[] spritAppPhysicalPath = _appPhysicalApplicationPath.Split(System.IO.Path.DirectorySeparatorChar);
-                spritAppPhysicalPath = spritAppPhysicalPath.Where(item => item != string.Empty).ToArray();
-                spritAppPhysicalPath = spritAppPhysicalPath.Take(spritAppPhysicalPath.Count() - 1).ToArray();
-                foreach (string item in spritAppPhysicalPath)
+                string[] splitAppPhysicalPath = _appPhysicalApplicationPath.Split(System.IO.Path.DirectorySeparatorChar);
+                splitAppPhysicalPath = splitAppPhysicalPath.Where(item => item != string.Empty).ToArray();
+                splitAppPhysicalPath = splitAppPhysicalPath.Take(splitAppPhysicalPath.Count() - 1).ToArray();
+                foreach (string item in splitAppPhysicalPath)
                 {
                     if (pathValue.Trim().Length > 0 || System.IO.Path.DirectorySeparatorChar == '/')
                     {

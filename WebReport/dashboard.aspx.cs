@@ -257,7 +257,7 @@ public partial class dashboard : System.Web.UI.Page
                          select g.OrderBy(r => r["wlr_id"]).First())
                         .CopyToDataTable();
                 }
-                List<int> gridcolumnshow = GridViewColumnAdded();
+                List<int> gridcolumnhide = GridViewColumnAdded();
                 UniquePageIdControl.OrginalPageGridView.DataSource = UniquePageIdControl.ReportResultDataTable;
                 UniquePageIdControl.OrginalPageGridView.DataBind();
                 gvReportDetail.DataSource = UniquePageIdControl.ReportResultDataTable;
@@ -281,7 +281,7 @@ public partial class dashboard : System.Web.UI.Page
                 UniquePageIdControl.PageGridView.DataSource = UniquePageIdControl.ReportResultDataTable;
                 UniquePageIdControl.PageGridView.DataBind();
                 setGridViewRowColor();
-                foreach (var i in gridcolumnshow)
+                foreach (var i in gridcolumnhide)
                 {
                     gvReportDetail.Columns[i].Visible = false;
                     UniquePageIdControl.PageGridView.Columns[i].Visible = false;
@@ -301,7 +301,7 @@ public partial class dashboard : System.Web.UI.Page
         DataRow[] SummaryRows = UniquePageIdControl.ReportResultDataTable.Select("IsGroupRow=1");
         bool IsSummaryRowsAvailable = SummaryRows.Length > 0;
         int gridwidth = 0; 
-        List<int> gridcolumnshow = new List<int>();
+        List<int> gridcolumnhide = new List<int>();
         DataRow[] drs = UniquePageIdControl.ReportDetailDataTable.Select("", "wrd_visible desc");
         foreach (DataRow dr in drs)
         {
@@ -327,16 +327,16 @@ public partial class dashboard : System.Web.UI.Page
             bool isshowcolumn = true;
             if (ishideifempty)
             {
-                DataRow[] filterdept = null;
+                DataRow[] filterrows = null;
                 if (fieldtype.ToLower().Equals("string"))
                 {
-                    filterdept = UniquePageIdControl.ReportResultDataTable.Select("ltrim(rtrim(" + fieldname + "))<>''", "");
+                    filterrows = UniquePageIdControl.ReportResultDataTable.Select("ltrim(rtrim(" + fieldname + "))<>''", "");
                 }
                 else
                 {
-                    filterdept = UniquePageIdControl.ReportResultDataTable.Select(fieldname + ">0", "");
+                    filterrows = UniquePageIdControl.ReportResultDataTable.Select(fieldname + ">0", "");
                 }
-                isshowcolumn = filterdept.Length > 0 ? true : false;
+                isshowcolumn = filterrows.Length > 0 ? true : false;
             }
             if (isshowcolumn)
             {
@@ -376,7 +376,7 @@ public partial class dashboard : System.Web.UI.Page
             int columncount = UniquePageIdControl.OrginalPageGridView.Columns.Count - 1;
             if (!isvisilble && isshowcolumn)
             {
-                gridcolumnshow.Add(columncount);
+                gridcolumnhide.Add(columncount);
             }
 
             if (columncount.Equals(0))
@@ -390,7 +390,7 @@ public partial class dashboard : System.Web.UI.Page
                 columncount = UniquePageIdControl.OrginalPageGridView.Columns.Count - 1;
                 if (!IsSummaryRowsAvailable)
                 {
-                    gridcolumnshow.Add(columncount);
+                    gridcolumnhide.Add(columncount);
                 }
                 bfield = new BoundField();
                 bfield.DataField = "IsGroupRow";
@@ -399,7 +399,7 @@ public partial class dashboard : System.Web.UI.Page
                 UniquePageIdControl.PageGridView.Columns.Add(bfield);
                 UniquePageIdControl.OrginalPageGridView.Columns.Add(bfield);
                 columncount = UniquePageIdControl.OrginalPageGridView.Columns.Count - 1;
-                gridcolumnshow.Add(columncount);
+                gridcolumnhide.Add(columncount);
             }
         }
         int resolutioncount = Request.Browser.ScreenPixelsWidth*2;
@@ -421,7 +421,7 @@ public partial class dashboard : System.Web.UI.Page
             bfield.DataField = "IsTotalRow";
             UniquePageIdControl.OrginalPageGridView.Columns.Add(bfield);
         }
-        return gridcolumnshow;
+        return gridcolumnhide;
     }
     void setGridViewRowColor()
     {
@@ -430,10 +430,10 @@ public partial class dashboard : System.Web.UI.Page
             for (int i = 0; i < gvReportDetail.Columns.Count; i++)
             {
                 string columncaption = gvReportDetail.Columns[i].HeaderText;
-                DataRow[] filterdept = UniquePageIdControl.ReportDetailDataTable.Select("wrd_caption='" + columncaption.Replace("'", "''") + "'");
-                if (filterdept.Length > 0)
+                DataRow[] filterrows = UniquePageIdControl.ReportDetailDataTable.Select("wrd_caption='" + columncaption.Replace("'", "''") + "'");
+                if (filterrows.Length > 0)
                 {
-                    GridProperties GridPropertiesObject = new GridProperties("CH", Convert.ToInt32(filterdept[0]["wrd_id"].ToString()), UniquePageIdControl.ReportGridPropertiesDataTable, null);
+                    GridProperties GridPropertiesObject = new GridProperties("CH", Convert.ToInt32(filterrows[0]["wrd_id"].ToString()), UniquePageIdControl.ReportGridPropertiesDataTable, null);
                     //Header Columns Style
                     UniquePageIdControl.OrginalPageGridView.Columns[i].HeaderStyle.ForeColor = ColorTranslator.FromHtml(GridPropertiesObject.ForeColor);
                     UniquePageIdControl.PageGridView.Columns[i].HeaderStyle.ForeColor = ColorTranslator.FromHtml(GridPropertiesObject.ForeColor);
@@ -505,11 +505,11 @@ public partial class dashboard : System.Web.UI.Page
                 {
                     i1++;
                     string columncaption = gvReportDetail.Columns[i1].HeaderText;
-                    DataRow[] filterdept = UniquePageIdControl.ReportDetailDataTable.Select("wrd_caption='" + columncaption.Replace("'", "''") + "'");
-                    if (filterdept.Length > 0)
+                    DataRow[] filterrows = UniquePageIdControl.ReportDetailDataTable.Select("wrd_caption='" + columncaption.Replace("'", "''") + "'");
+                    if (filterrows.Length > 0)
                     {
-                        int reportdetailid= Convert.ToInt32(filterdept[0]["wrd_id"].ToString());
-                        string fieldname = filterdept[0]["wrd_field_name"].ToString();
+                        int reportdetailid= Convert.ToInt32(filterrows[0]["wrd_id"].ToString());
+                        string fieldname = filterrows[0]["wrd_field_name"].ToString();
                         GridProperties GridPropertiesObject;
                         bool islinkedfield = false;
                         //getting the properties based on row, group row, total row      
@@ -586,7 +586,7 @@ public partial class dashboard : System.Web.UI.Page
                         int roundoff_decimal = Convert.ToInt32((drs[0]["wrd_roundoff_decimal"].ToString()));
                         bool HideDecimalValue = Convert.ToBoolean(drs[0]["wrd_hide_decimal_value"].ToString());
                         bool ZeroValueReplaceEmpty = Convert.ToBoolean(drs[0]["wrd_zero_value_replace_empty"].ToString());
-                        int reportdetailid = Convert.ToInt32(filterdept[0]["wrd_id"].ToString());
+                        int reportdetailid = Convert.ToInt32(filterrows[0]["wrd_id"].ToString());
                         bool islinkall = false;
                         DataRow[] linkallrow = UniquePageIdControl.ReportLinkPageDataTable.Select("wlr_wrd_id=" + reportdetailid);
                         if (linkallrow.Length > 0)

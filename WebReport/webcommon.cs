@@ -787,11 +787,11 @@ public static class webcommon
         return result;
     }
 
-    private static void missingColumnAdded(long reportId, ref DataTable dtReportDtl, ref DataTable dtReportResutl, ref DataTable dtReportGridColumnGroupHeaderDataTable)
+    private static void missingColumnAdded(long reportId, ref DataTable dtReportDtl, ref DataTable dtReportResult, ref DataTable dtReportGridColumnGroupHeaderDataTable)
     {
         try
         {
-            string msingColumName = "";
+            string missingColumnNames = "";
             foreach (DataRow dr in dtReportDtl.Rows)
             {
                 long wrd_id = Convert.ToInt64(dr["wrd_id"].ToString());
@@ -799,7 +799,7 @@ public static class webcommon
                 string wrd_field_name = dr["wrd_field_name"].ToString();
                 string wrd_field_datatype = dr["wrd_field_datatype"].ToString();
                 bool isNonFixedColumn = Convert.ToBoolean(dr["wrd_is_non_fixed_column"].ToString());
-                if (!dtReportResutl.Columns.Contains(wrd_field_name))
+                if (!dtReportResult.Columns.Contains(wrd_field_name))
                 {
                     if (isNonFixedColumn)
                     {
@@ -808,8 +808,8 @@ public static class webcommon
                         {
                             dtReportGridColumnGroupHeaderDataTable.Rows.Remove(d);
                         }
-                        msingColumName += msingColumName.Trim().Length > 0 ? "," : "";
-                        msingColumName += "'" + wrd_field_name + "'";
+                        missingColumnNames += missingColumnNames.Trim().Length > 0 ? "," : "";
+                        missingColumnNames += "'" + wrd_field_name + "'";
                     }
                     else
                     {
@@ -837,7 +837,7 @@ public static class webcommon
                         }
 
                         dc.DefaultValue = dc.DataType == typeof(DateTime) ? (object)DBNull.Value : 0;
-                        dtReportResutl.Columns.Add(dc);
+                        dtReportResult.Columns.Add(dc);
                     }
                 }
             }
@@ -846,17 +846,17 @@ public static class webcommon
             dcGrtRow.ColumnName = "isgrouptotalrow";
             dcGrtRow.DataType = typeof(bool);
             dcGrtRow.DefaultValue = false;
-            dtReportResutl.Columns.Add(dcGrtRow);
+            dtReportResult.Columns.Add(dcGrtRow);
 
             dcGrtRow = new DataColumn();
             dcGrtRow.ColumnName = "istotalrow";
             dcGrtRow.DataType = typeof(bool);
             dcGrtRow.DefaultValue = false;
-            dtReportResutl.Columns.Add(dcGrtRow);
+            dtReportResult.Columns.Add(dcGrtRow);
 
-            if (msingColumName.Trim().Length > 0)
+            if (missingColumnNames.Trim().Length > 0)
             {
-                DataRow[] fdr = dtReportDtl.Select("wrd_field_name in (" + msingColumName + ")");
+                DataRow[] fdr = dtReportDtl.Select("wrd_field_name in (" + missingColumnNames + ")");
                 foreach (DataRow d in fdr)
                 {
                     dtReportDtl.Rows.Remove(d);
@@ -873,7 +873,7 @@ public static class webcommon
         }
     }
 
-    private static void CustomColumnValueProcess(long reportId, ref DataTable dtReportDtl, ref DataTable dtReportResutl, ref DataTable dtColumnStatmentStyleColors)
+    private static void CustomColumnValueProcess(long reportId, ref DataTable dtReportDtl, ref DataTable dtReportResult, ref DataTable dtColumnStatmentStyleColors)
     {
         try
         {
@@ -891,7 +891,7 @@ public static class webcommon
                 if (dtCC.Rows.Count > 0)
                 {
                     DataRow prow = null;
-                    foreach (DataRow orow in dtReportResutl.Rows)
+                    foreach (DataRow orow in dtReportResult.Rows)
                     {
                         long rowid = Convert.ToInt64(orow["rowid"].ToString());
                         foreach (DataRow dr in drCCDetail)
@@ -980,7 +980,7 @@ public static class webcommon
                             }
                         }
 
-                        dtReportResutl.AcceptChanges();
+                        dtReportResult.AcceptChanges();
                         prow = orow;
                     }
                 }
@@ -989,7 +989,7 @@ public static class webcommon
             {
                 if (dtReportColumnStatement.Rows.Count > 0)
                 {
-                    foreach (DataRow orow in dtReportResutl.Rows)
+                    foreach (DataRow orow in dtReportResult.Rows)
                     {
                         long rowid = Convert.ToInt64(orow["rowid"].ToString());
                         foreach (DataRow dr in dtReportColumnStatement.Rows)
@@ -1012,7 +1012,7 @@ public static class webcommon
                                 dtColumnStatmentStyleColors.Rows.Add(drSSCR);
                             }
                         }
-                        dtReportResutl.AcceptChanges();
+                        dtReportResult.AcceptChanges();
                     }
                 }
             }
@@ -1041,7 +1041,7 @@ public static class webcommon
         return sb.ToString();
     }
 
-    public static void GenerateGroupRow(long reportId, ref DataTable dtReportDtl, ref DataTable dtReportResutl)
+    public static void GenerateGroupRow(long reportId, ref DataTable dtReportDtl, ref DataTable dtReportResult)
     {
         // 2. group column and total column
         DataTable dtnew = null;
@@ -1050,7 +1050,7 @@ public static class webcommon
             // 3. get group columns and visibel columns
             DataTable dt = QueryExecuteObject.dataTable(reportColumnGroupSelectQuery);
             DataRow[] dr = dt.Select("wrcg_wrh_id=" + reportId);
-            dtnew = dtReportResutl.Clone();
+            dtnew = dtReportResult.Clone();
             if (!dtnew.Columns.Contains("GroupColumn"))
             {
                 DataColumn dc = new DataColumn();
@@ -1086,21 +1086,12 @@ public static class webcommon
                 string[] visibleColumnNames = dr[0]["wrcg_visible_fields_name"].ToString().Split(',');
                 DataTable dtGroupData = dtnew.Clone();
 
-                DataRow[] dra = dtReportResutl.Select("", sorting.Trim().Length > 0 ? sorting : "");
+                DataRow[] dra = dtReportResult.Select("", sorting.Trim().Length > 0 ? sorting : "");
                 EnumerableDataRowList<DataRow> l = new EnumerableDataRowList<DataRow>(dra);
-                Func<DataRow, string> myGrouper = (x) =>
-                {
-                    return GroupData(x);
-                };
-
-                var XX = from
-                        m in l
-                         group
-                             m by
-                                 myGrouper(m);
+                var groups = from m in l group m by GroupData(m);
 
                 // list all rows exists in same group
-                foreach (var value in XX)
+                foreach (var value in groups)
                 {
                     foreach (DataRow dra_each in value)
                     {
@@ -1128,7 +1119,7 @@ public static class webcommon
                             dtGroupData.AcceptChanges();
                         }
 
-                        dtGroupData.Merge(dtReportResutl.Select(groupColumnName).CopyToDataTable());
+                        dtGroupData.Merge(dtReportResult.Select(groupColumnName).CopyToDataTable());
 
                         // add group value
                         var prev_dra_each = dtGroupData.Select("IsGroupRow=0");
@@ -1150,7 +1141,7 @@ public static class webcommon
             }
             else
             {
-                dtnew.Merge(dtReportResutl);
+                dtnew.Merge(dtReportResult);
 
                 if (sorting.Trim().Length > 0 && dtnew.Rows.Count > 0)
                     fdt = dtnew.Select("", sorting).CopyToDataTable();
@@ -1161,7 +1152,7 @@ public static class webcommon
 
             // 6. do report total
             addTotalsRows(reportId, ref dtReportDtl, ref dtnew, false, false);
-            dtReportResutl = dtnew;
+            dtReportResult = dtnew;
         }
         catch (Exception e)
         {
@@ -1170,17 +1161,17 @@ public static class webcommon
         }
     }
 
-    private static void addTotalsRows(long reportId, ref DataTable dtReportDtl, ref DataTable dtReportResutl, bool isGroupTotal, bool GroupTotalUpdateInGroupRow)
+    private static void addTotalsRows(long reportId, ref DataTable dtReportDtl, ref DataTable dtReportResult, bool isGroupTotal, bool GroupTotalUpdateInGroupRow)
     {
         DataRow nrow = null;
         try
         {
-            foreach (DataColumn dc in dtReportResutl.Columns)
+            foreach (DataColumn dc in dtReportResult.Columns)
             {
                 dc.ReadOnly = false;
             }
 
-            if (dtReportResutl.Rows.Count > 0)
+            if (dtReportResult.Rows.Count > 0)
             {
                 foreach (DataRow drd in dtReportDtl.Rows)
                 {
@@ -1202,12 +1193,12 @@ public static class webcommon
                     if (isTotalDataRow)
                     {
                         if (nrow == null && !GroupTotalUpdateInGroupRow)
-                            nrow = dtReportResutl.NewRow();
+                            nrow = dtReportResult.NewRow();
                         else if (nrow == null)
                         {
                             if (isGroupTotal && GroupTotalUpdateInGroupRow)
                             {
-                                DataRow[] drg = dtReportResutl.Select("IsGroupRow=1");
+                                DataRow[] drg = dtReportResult.Select("IsGroupRow=1");
                                 nrow = drg[0];
                             }
                         }
@@ -1215,10 +1206,10 @@ public static class webcommon
                         Object calcValue = null;
                         if (!wrd_total_caption.Trim().Equals(""))
                             calcValue = GroupTotalUpdateInGroupRow ? "" : wrd_total_caption;
-                        else if (dtReportResutl.Columns[wrd_field_name].DataType == typeof(string))
-                            calcValue = dtReportResutl.Compute("count(" + wrd_field_name + ")", wrd_report_total ? "IsGroupRow=0 and IsGroupTotalRow=0" : "");
-                        else if (dtReportResutl.Columns[wrd_field_name].DataType == typeof(DateTime) || dtReportResutl.Columns[wrd_field_name].DataType == typeof(bool)
-                                    ||  dtReportResutl.Columns[wrd_field_name].DataType == typeof(byte))
+                        else if (dtReportResult.Columns[wrd_field_name].DataType == typeof(string))
+                            calcValue = dtReportResult.Compute("count(" + wrd_field_name + ")", wrd_report_total ? "IsGroupRow=0 and IsGroupTotalRow=0" : "");
+                        else if (dtReportResult.Columns[wrd_field_name].DataType == typeof(DateTime) || dtReportResult.Columns[wrd_field_name].DataType == typeof(bool)
+                                    ||  dtReportResult.Columns[wrd_field_name].DataType == typeof(byte))
                         {
                             // no total for date, bool and byte columns
                         }
@@ -1226,19 +1217,19 @@ public static class webcommon
                         {
                             if (wrd_total_sql_script.Trim().Length > 0)
                             {
-                                foreach (DataColumn dc in dtReportResutl.Columns)
+                                foreach (DataColumn dc in dtReportResult.Columns)
                                 {
                                     dc.ReadOnly = false;
                                     if (wrd_total_sql_script.Contains("@" + dc.ColumnName))
                                     {
-                                        calcValue = dtReportResutl.Compute("sum(" + dc.ColumnName + ")", wrd_report_total ? "IsGroupRow=0 and IsGroupTotalRow=0" : "");
+                                        calcValue = dtReportResult.Compute("sum(" + dc.ColumnName + ")", wrd_report_total ? "IsGroupRow=0 and IsGroupTotalRow=0" : "");
                                         wrd_total_sql_script = wrd_total_sql_script.Replace("@" + dc.ColumnName, calcValue.ToString());
                                     }
                                 }
                                 calcValue = QueryExecuteObject.ExecuteScalar(wrd_total_sql_script);
                             }
                             else
-                                calcValue = dtReportResutl.Compute("sum([" + wrd_field_name + "])", wrd_report_total ? "IsGroupRow=0 and IsGroupTotalRow=0" : "");
+                                calcValue = dtReportResult.Compute("sum([" + wrd_field_name + "])", wrd_report_total ? "IsGroupRow=0 and IsGroupTotalRow=0" : "");
                         }
 
                         nrow[wrd_field_name] = calcValue ?? DBNull.Value;
@@ -1258,8 +1249,8 @@ public static class webcommon
                         nrow["istotalrow"] = true;
                     }
                     if (!GroupTotalUpdateInGroupRow)
-                        dtReportResutl.Rows.Add(nrow);
-                    dtReportResutl.AcceptChanges();
+                        dtReportResult.Rows.Add(nrow);
+                    dtReportResult.AcceptChanges();
                 }
             }
         }
