@@ -32,8 +32,7 @@ public partial class Login : System.Web.UI.Page, IRequiresSessionState
 
             if (WebConfigINI.value(WebConfigINI.SectionName.WebReportConfig, WebConfigINI.SettingName.Maintenance).Equals("1"))
                 Response.Redirect("Maintenance.aspx");
-            
-            string version = About.Version;
+
             try
             {
                 Response.Cache.SetCacheability(HttpCacheability.NoCache);

@@ -17,12 +17,12 @@ public partial class Maintenance : System.Web.UI.Page,IRequiresSessionState
             string MaintenanceTitle = "";
             if (Request.QueryString["MaintenanceTitle"] != null)
             {
-                MaintenanceTitle = HttpUtility.HtmlEncode(Request.QueryString["MaintenanceTitle"].ToString());
+                MaintenanceTitle = HttpUtility.HtmlEncode(Request.QueryString["MaintenanceTitle"]);
             }
             string MaintenanceContent = "";
             if (Request.QueryString["MaintenanceContent"] != null)
             {
-                MaintenanceContent = HttpUtility.HtmlEncode(Request.QueryString["MaintenanceContent"].ToString());
+                MaintenanceContent = HttpUtility.HtmlEncode(Request.QueryString["MaintenanceContent"]);
             }
 
             if (MaintenanceTitle.Trim().Equals("") && MaintenanceContent.Trim().Equals(""))

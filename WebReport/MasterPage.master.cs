@@ -46,13 +46,12 @@ public partial class MasterPage : System.Web.UI.MasterPage
             AddChildItems(menu, dr, ref html);
 
             int lastIndex = html.Count - 1;
-            if (html[lastIndex].ToString().Equals("<li>")) { html.RemoveAt(lastIndex); }
+            if (html[lastIndex].Equals("<li>")) { html.RemoveAt(lastIndex); }
             else html.Add("</li>");
         }
         addLoginDetail(ref html);
 
-        string rst = string.Join(Environment.NewLine, html.ToArray());
-        return rst;
+        return string.Join(Environment.NewLine, html.ToArray());
     }
     private void addLoginDetail(ref List<string> html)
     {
@@ -113,7 +112,7 @@ public partial class MasterPage : System.Web.UI.MasterPage
                 AddChildItems(cDataTable, dr, ref html);
 
                 int lastIndex = html.Count - 1;
-                if (html[lastIndex].ToString().Equals("<li>")) { html.RemoveAt(lastIndex); }
+                if (html[lastIndex].Equals("<li>")) { html.RemoveAt(lastIndex); }
                 else html.Add("</li>");
             }
             html.Add("</ul>");

@@ -33,7 +33,6 @@ public partial class MenuSettings : System.Web.UI.Page
                     {
                         Response.Redirect("Maintenance.aspx");
                     }
-                    string pageId = UniquePageIdControl.PageUniqueId;
                     BindUserInfo();
                     GetMenuData();
                     btnShow.Visible = false;

@@ -50,8 +50,7 @@ public static class WebConfigINI
             string pathValue = _path;
             if (pathValue.Trim().Equals(""))
             {
-                string _appPhysicalApplicationPath = HostingEnvironment.ApplicationPhysicalPath;
-                string[] splitAppPhysicalPath = _appPhysicalApplicationPath.Split(System.IO.Path.DirectorySeparatorChar);
+                string[] splitAppPhysicalPath = HostingEnvironment.ApplicationPhysicalPath.Split(System.IO.Path.DirectorySeparatorChar);
                 splitAppPhysicalPath = splitAppPhysicalPath.Where(item => item != string.Empty).ToArray();
                 splitAppPhysicalPath = splitAppPhysicalPath.Take(splitAppPhysicalPath.Count() - 1).ToArray();
                 foreach (string item in splitAppPhysicalPath)

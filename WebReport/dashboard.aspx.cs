@@ -47,12 +47,12 @@ public partial class dashboard : System.Web.UI.Page
                 string heading = "";
                 if (Request.QueryString["splashheading"] != null)
                 {
-                    heading = HttpUtility.HtmlEncode(Request.QueryString["splashheading"].ToString());
+                    heading = HttpUtility.HtmlEncode(Request.QueryString["splashheading"]);
                 }
                 string closebuttonname = "";
                 if (Request.QueryString["splashbuttonname"] != null)
                 {
-                    closebuttonname = Request.QueryString["splashbuttonname"].ToString();
+                    closebuttonname = Request.QueryString["splashbuttonname"];
                 }
                 if (heading.Trim().Equals("") && closebuttonname.Trim().Equals(""))
                 {
@@ -66,7 +66,6 @@ public partial class dashboard : System.Web.UI.Page
                     Response.Redirect("Maintenance.aspx");
                 }
 
-                string pageuniquecode = UniquePageIdControl.PageUniqueId;
                 loadDashboardMenuButtonsControls();
                 if (WebConfigINI.value(WebConfigINI.SectionName.WebReportConfig, WebConfigINI.SettingName.SplashPage).Equals("1"))
                 {
@@ -170,9 +169,9 @@ public partial class dashboard : System.Web.UI.Page
                         i = -1; 
                     }
                 }
-                UniquePageIdControl.ScreenVariable.Add(Tuple.Create("fromdate", (object)fromdate.ToString()));
-                UniquePageIdControl.ScreenVariable.Add(Tuple.Create("todate", (object)todate.ToString()));
-                string redirectURL = webcommon.getLinkReportURL((long)(int)UniquePageIdControl.getScreenVariableValue("reportid"), e.CommandName, drGridSelectedRow, UniquePageIdControl.ScreenVariable); 
+                UniquePageIdControl.ScreenVariable.Add(Tuple.Create("fromdate", (object)fromdate));
+                UniquePageIdControl.ScreenVariable.Add(Tuple.Create("todate", (object)todate));
+                string redirectURL = webcommon.getLinkReportURL((int)UniquePageIdControl.getScreenVariableValue("reportid"), e.CommandName, drGridSelectedRow, UniquePageIdControl.ScreenVariable); 
                 Response.Write(redirectURL);      
             }
         }
@@ -667,7 +666,7 @@ public partial class dashboard : System.Web.UI.Page
                         HeaderCell.Attributes.CssStyle["box-sizing"] = "border-box";
                         HeaderCell.Attributes.CssStyle["line-height"] = "0.5";
                         HeaderCell.Attributes.CssStyle["color"] = GridPropertiesObject.ForeColor;
-                        HeaderCell.ColumnSpan = Convert.ToInt32(spancount);
+                        HeaderCell.ColumnSpan = spancount;
                         row.Cells.Add(HeaderCell);
                     }
                     gvReportDetail.Controls[0].Controls.AddAt(0, row);
