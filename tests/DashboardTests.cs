@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>J8-J11 over HTTP on the site that test.sh starts.</summary>
+/// <summary>The menu bar, dashboard and menu settings over HTTP on the site that test.sh starts.</summary>
 public class DashboardTests : IDisposable
 {
     private const string Content = "ctl00$ContentPlaceHolder1$";

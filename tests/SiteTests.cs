@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
-/// <summary>J1-J7 over HTTP on the site that test.sh starts.</summary>
+/// <summary>The service, sign-in, database settings, maintenance and splash image pages over HTTP on the site that test.sh starts.</summary>
 public class SiteTests : IDisposable
 {
     private readonly Browser browser = new Browser();
